@@ -179,7 +179,7 @@ public class BlockList : MonoBehaviour {
             pos.x = posX * (blockIndex + 0.5f) - blockListWidth / 2;
             pos.y = 0;
 
-            if (GameController.gameMode == GameController.GameMode.Normal)
+            if (GameController.gameMode == GameController.GameMode.CanRotate)
             {
                 Vector3 buttonPosLocal = pos;
                 buttonPosLocal.y = 0;
@@ -256,7 +256,7 @@ public class BlockList : MonoBehaviour {
     {
         this.listBlocks.Remove(block);
         Block blockScript = block.GetComponent<Block>();
-        if (!VersionConfig.NEW_ROTATE && GameController.gameMode == GameController.GameMode.Normal && blockScript.rotateButton)
+        if (!VersionConfig.NEW_ROTATE && GameController.gameMode == GameController.GameMode.CanRotate && blockScript.rotateButton)
         {
             blockScript.rotateButton.enabled = false;
             blockScript.rotateButton.onClick.RemoveListener(blockScript.rotateButtonAction);

@@ -182,7 +182,7 @@ public class BlockListHex : MonoBehaviour
             newBlockPos.y = 0;
             // add button
 
-            if (GameControllerHex.gameMode == GameController.GameMode.Normal)
+            if (GameControllerHex.gameMode == GameController.GameMode.CanRotate)
             {
                 Vector3 localButtonPos = newBlockPos;
                 localButtonPos.y = 0;
@@ -246,7 +246,7 @@ public class BlockListHex : MonoBehaviour
         listBlocks.Remove(block);
 
         //remove button
-        if (!VersionConfig.NEW_ROTATE && GameControllerHex.gameMode == GameController.GameMode.Normal)
+        if (!VersionConfig.NEW_ROTATE && GameControllerHex.gameMode == GameController.GameMode.CanRotate)
         {
             BlockHex bl = block.GetComponent<BlockHex>();
             if (bl.rotateButton)

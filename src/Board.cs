@@ -1062,7 +1062,7 @@ public class Board : MonoBehaviour {
         }
 
         AudioClip[] listSound = null;
-        AudioClip sound = null;
+        AudioClip[] sound = null;
 
         switch (numLines) {
             // A single line plays no combo sound here, though in WOOD_FALL mode the wood sound

@@ -190,7 +190,7 @@ public class BoardHex : MonoBehaviour
 
         highlightedTiles.Clear();
         // Reset also reshuffles the shape colours and restarts the bomb counter.
-        BlockRandomDataHex.RandomShapeColors();
+        HexBlockRandomData.RandomShapeColors();
         bombGenerateCount = 0;
     }
     // UpdateSkin
@@ -464,7 +464,7 @@ public class BoardHex : MonoBehaviour
         fillHex = new Hex(0, 0, 0);
         nStepRotate = 0;
 
-        System.Collections.Generic.List<GameObject> listBlock = GameControllerHex.instance.blockList.GetComponent<BlockListHex>().listBlocks;
+        ArrayList listBlock = GameControllerHex.instance.blockList.GetComponent<BlockListHex>().listBlocks;
 
         foreach (GameObject block in listBlock)
         {

@@ -253,7 +253,7 @@ public class FirebaseTracker : MonoBehaviour
     {
         if (gameMode == GameController.GameMode.Hard)
             return "hard";
-        else if (gameMode == GameController.GameMode.Rotate)
+        else if (gameMode == GameController.GameMode.CanRotate)
             return "rotate";
         else if (gameMode == GameController.GameMode.Bomb)
             return "bomb";

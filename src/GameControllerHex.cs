@@ -161,7 +161,7 @@ public class GameControllerHex : MonoBehaviour {
         {
             canvasGameOverWatchVideoPrefab = Resources.Load("Prefab/CanvasGameOverWatchVideo") as GameObject;
         }
-        BlockRandomDataHex.RandomShapeColors();
+        HexBlockRandomData.RandomShapeColors();
         gameData = GameData.GetSharedGamedata();
         gameState = GameController.GameState.Playing;
         instance = this;
@@ -195,7 +195,7 @@ public class GameControllerHex : MonoBehaviour {
         else
         {
             boardMono.InitBoard(padding, null);
-            blockListMono.RandomBlocks();
+            blockListMono.RandomBlocks(null);
             GlobalServices.AddNumGames(1);
             FirebaseTracker.CountGamePlay();
             FirebaseTracker.NewGame(false, gameMode);
@@ -215,14 +215,12 @@ public class GameControllerHex : MonoBehaviour {
             comboImages = new Sprite[][] { combo2Images, combo3Images, combo4Images, combo5Images };
         }
 
-        // Game modes are compared as ints because GameMode.RotateVariant belongs to a different
-        // enum than GameController.GameMode.
-        if ((int)gameMode == (int)GameMode.RotateVariant && textTapRotate)
+        if (gameMode == GameController.GameMode.CanRotate && textTapRotate)
         {
             textTapRotate.gameObject.SetActive(true);
         }
 
-        if (VersionConfig.NEW_ROTATE && (int)gameMode == (int)GameMode.RotateVariant)
+        if (VersionConfig.NEW_ROTATE && gameMode == GameController.GameMode.CanRotate)
         {
             blockListMono.ShowRotateHint(false);
             isShowHint = true;
@@ -253,7 +251,7 @@ public class GameControllerHex : MonoBehaviour {
         {
             return progresDataHex.progressHardHex;
         }
-        else if ((int)gameMode == (int)GameMode.RotateVariant)
+        else if (gameMode == GameController.GameMode.CanRotate)
         {
             return progresDataHex.progressRotateHex;
         }
@@ -272,7 +270,7 @@ public class GameControllerHex : MonoBehaviour {
         {
             progresDataHex.progressHardHex = savedProgress;
         }
-        else if ((int)gameMode == (int)GameMode.RotateVariant)
+        else if (gameMode == GameController.GameMode.CanRotate)
         {
             progresDataHex.progressRotateHex = savedProgress;
         }
@@ -423,7 +421,7 @@ public class GameControllerHex : MonoBehaviour {
                 gameData.bestScoredBombHex = value;
             }
         }
-        else if ((int)gameMode == (int)GameMode.RotateVariant)
+        else if (gameMode == GameController.GameMode.CanRotate)
         {
             if (value > gameData.bestScoredRotateHex)
             {
@@ -453,7 +451,7 @@ public class GameControllerHex : MonoBehaviour {
         {
             key = VersionConfig.KEYS_LEADERBOARD_HEX_BOMB;
         }
-        else if ((int)gameMode == (int)GameMode.RotateVariant)
+        else if (gameMode == GameController.GameMode.CanRotate)
         {
             key = VersionConfig.KEYS_LEADERBOARD_HEX_ROTATE;
         }
@@ -562,7 +560,7 @@ public class GameControllerHex : MonoBehaviour {
 
                         blockHint.GetComponent<BlockHex>().RunHintAnimation(blockHintScale);
                         cloneTiles = boardMono.RunHint(blockHint, hintHexFillPos, nStepRotate);
-                        if (VersionConfig.NEW_ROTATE && (int)gameMode == (int)GameMode.RotateVariant)
+                        if (VersionConfig.NEW_ROTATE && gameMode == GameController.GameMode.CanRotate)
                         {
                             if (nStepRotate > 0)
                             {
@@ -633,7 +631,7 @@ public class GameControllerHex : MonoBehaviour {
 
                 // Outside the rotate mode the drag starts at once; in the rotate mode it waits for
                 // a move so a tap can rotate instead.
-                if ((int)gameMode != (int)GameMode.RotateVariant)
+                if (gameMode != GameController.GameMode.CanRotate)
                 {
                     //Set scale to small size
                     dragToPoint = touchWorldPos + deltaVector;
@@ -664,7 +662,7 @@ public class GameControllerHex : MonoBehaviour {
             touchWorldPos.z = 0f;
             v3Target = touchWorldPos;
 
-            if ((int)gameMode == (int)GameMode.RotateVariant)
+            if (gameMode == GameController.GameMode.CanRotate)
             {
                 // A move of at most 0.1 world units still counts as a tap, so the release rotates
                 // the block and does not drop it.
@@ -688,7 +686,7 @@ public class GameControllerHex : MonoBehaviour {
                     moveTween.Kill(true);
                 }
                 moveTween = gameObjectToDrag.transform.DOMove(v3Target + deltaVector, 0.0001f).SetRecyclable(true);
-                boardMono.CheckBlockIsValid(gameObjectToDrag);
+                boardMono.CheckBlockIsValid(gameObjectToDrag, true);
 
                 // Entering the hat area shrinks the block and tilts the wand only once;
                 // insideMagicHat keeps the tweens from restarting every frame.
@@ -726,7 +724,7 @@ public class GameControllerHex : MonoBehaviour {
 
                 // A release without a drag in the rotate mode rotates the block, and placement is
                 // skipped.
-                if (VersionConfig.NEW_ROTATE && (int)gameMode == (int)GameMode.RotateVariant && !draggingMode)
+                if (VersionConfig.NEW_ROTATE && gameMode == GameController.GameMode.CanRotate && !draggingMode)
                 {
                     blockListMono.RotateBlock(gameObjectToDrag);
                 }
@@ -1050,7 +1048,7 @@ public class GameControllerHex : MonoBehaviour {
                 }
                 cloneTiles = null;
             }
-            if (VersionConfig.NEW_ROTATE && (int)gameMode == (int)GameMode.RotateVariant)
+            if (VersionConfig.NEW_ROTATE && gameMode == GameController.GameMode.CanRotate)
             {
                 blockListMono.HideRotateHint();
             }
@@ -1120,7 +1118,7 @@ public class GameControllerHex : MonoBehaviour {
     //Check if no more move can fill
     public void CheckGameOVer()
     {
-        if ((int)gameState == (int)GameState.Playing)
+        if (gameState == GameController.GameState.Playing)
         {
             blockHint = board.GetComponent<BoardHex>().CheckGameOver(out hintHexFillPos, out nStepRotate);
             // A null or destroyed block from CheckGameOver means no shown block fits anywhere; the

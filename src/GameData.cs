@@ -244,7 +244,7 @@ public class GameData
 		int bestScore = 0;
 		if (gameMode == GameController.GameMode.Hard) {
 			bestScore = bestScoredHard;
-		} else if (gameMode == GameController.GameMode.Rotate) {
+		} else if (gameMode == GameController.GameMode.CanRotate) {
 			bestScore = bestScoredRotate;
 		} else if (gameMode == GameController.GameMode.Bomb) {
 			bestScore = bestScoredBomb;
@@ -264,7 +264,7 @@ public class GameData
 		int bestScore = 0;
 		if (gameMode == GameController.GameMode.Bomb) {
 			bestScore = bestScoredBombHex;
-		} else if (gameMode == GameController.GameMode.Rotate) {
+		} else if (gameMode == GameController.GameMode.CanRotate) {
 			bestScore = bestScoredRotateHex;
 		} else if (gameMode == GameController.GameMode.Hard) {
 			bestScore = bestScoredHardHex;
