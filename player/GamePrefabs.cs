@@ -360,7 +360,7 @@ namespace Player
                 "Tap a block to rotate it.",
                 "Fill rows or columns to clear them.",
                 "Clear a bomb before its count reaches zero.",
-                "Only the blocks you can place are dealt.",
+                "A new block is dealt as soon as a slot is free, and none are made easy for you.",
                 "Cross out rows and columns together to clear the whole board.",
                 "Clear all the ice before the time runs out.",
                 "Score as much as you can in 90 seconds.",

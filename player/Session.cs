@@ -27,10 +27,21 @@ namespace Player
 
         public bool Quit { get; private set; }
 
+        /// <summary>The game's static fields as a new process has them, put back at each start in this process.</summary>
+        private static readonly List<KeyValuePair<FieldInfo, object>> gameStatics = typeof(GameController).Assembly.GetTypes()
+            .Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly)
+            .Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+
         public Session(string dataDir, TextWriter output)
         {
             this.output = output;
             EngineHost.Reset();
+            foreach (KeyValuePair<FieldInfo, object> field in gameStatics)
+            {
+                field.Key.SetValue(null, field.Value);
+            }
             Directory.CreateDirectory(dataDir);
             EngineHost.DataPath = Path.GetFullPath(dataDir);
             EngineHost.QuitRequested += OnQuitRequested;

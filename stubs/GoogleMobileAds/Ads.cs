@@ -7,7 +7,7 @@ namespace GoogleMobileAds.Api
 {
     public class BannerView
     {
-        static BannerView shown;
+        internal static BannerView shown;
         readonly string adUnitId;
         bool destroyed;
 
@@ -135,6 +135,13 @@ namespace GoogleMobileAds.Api
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
+
+        internal static void Forget()
+        {
+            instance = null;
+            ShownCount = InterstitialAd.ShownCount = 0;
+            BannerView.shown = null;
+        }
 
         public static RewardBasedVideoAd Instance
         {

@@ -24,6 +24,13 @@ namespace GooglePlayGames
             get { return instance ?? (instance = new PlayGamesPlatform()); }
         }
 
+        internal static void Forget()
+        {
+            instance = null;
+            configuration = null;
+            Social.Active = null;
+        }
+
         public static void InitializeInstance(PlayGamesClientConfiguration config)
         {
             configuration = config;

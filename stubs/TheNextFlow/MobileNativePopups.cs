@@ -17,6 +17,11 @@ namespace TheNextFlow.UnityPlugins
 
         static readonly List<Dialog> open = new List<Dialog>();
 
+        internal static void Forget()
+        {
+            open.Clear();
+        }
+
         /// Host side: the dialog on top (opened last), or null.
         public static Dialog Pending
         {

@@ -213,6 +213,14 @@ namespace UnityEngine
         public static void Reset()
         {
             DG.Tweening.TweenHost.Reset();
+            GoogleMobileAds.Api.RewardBasedVideoAd.Forget();
+            GooglePlayGames.PlayGamesPlatform.Forget();
+            TheNextFlow.UnityPlugins.MobileNativePopups.Forget();
+            UnityEngine.Purchasing.StoreStandIn.Paying = false;
+            Firebase.Analytics.FirebaseAnalytics.Logged.Clear();
+            MoreMountains.NiceVibrations.MMVibrationManager.Felt.Clear();
+            NativeShare.LastShared = null;
+            AudioSource.Played.Clear();
             foreach (GameObject g in objects.Concat(prefabs.Values.SelectMany(Subtree)))
             {
                 g.destroyed = true;
