@@ -20,6 +20,8 @@ namespace Player
         public const string BlockHex = "Scene/BlockHex";
         public const string CanvasTutorial = "Prefab/CanvasTutorial";
         public const string CanvasTutorialDoubleCross = "Scene/CanvasTutorialDoubleCross";
+        public const string LightEffect = "Scene/LightEffect";
+        public const string ShowRanking = "Scene/CanvasShowRanking";
 
         public static void Register()
         {
@@ -53,6 +55,8 @@ namespace Player
             EngineHost.RegisterPrefab("Prefab/MessageDailyModeNoMoves", () => WorldMessage("MessageDailyModeNoMoves", "NO MORE MOVES!"));
             EngineHost.RegisterPrefab(CanvasTutorial, () => MakeTutorial("CanvasTutorial"));
             EngineHost.RegisterPrefab(CanvasTutorialDoubleCross, () => MakeTutorial("CanvasTutorialDoubleCross"));
+            EngineHost.RegisterPrefab(LightEffect, () => Img(null, "LightEffect").gameObject);
+            EngineHost.RegisterPrefab(ShowRanking, MakeShowRanking);
         }
 
         // ---- shared pieces, also used by the scene builders ----
@@ -262,6 +266,7 @@ namespace Player
             Btn(over, "ButtonRestart", "RESTART");
             Btn(over, "ButtonHome", "HOME");
             Button selectMode = Btn(over, "ButtonSelectMode", "MODES");
+            popup.buttonShareFb = Share<ButtonShareFB>(over, "ButtonShareFB", true);
             popup.gameObject.AddComponent<Animator>().AddEvent("", 1f, "ShowPanel");
             if (popup is CanvasGameOverContinue cont)
             {
@@ -279,6 +284,35 @@ namespace Player
                 cont.buttonNo = Btn(panel, "ButtonNo", "NO, THANKS");
                 UI("PanelDisable", panel).SetActive(false);
             }
+            return popup.gameObject;
+        }
+
+        /// <summary>A share button (its reward count in child 0) whose script is its onClick.</summary>
+        public static Button Share<T>(Transform parent, string name, bool screenshot) where T : ButtonShareSocial
+        {
+            Button button = Btn(parent, name);
+            Txt(Img(button.transform, "Hat").transform, "Text", "+1");
+            T share = button.gameObject.AddComponent<T>();
+            share.haveReward = true;
+            share.hasScreenshot = screenshot;
+            share.socialType = typeof(T) == typeof(ButtonShareTwitter) ? ButtonShareSocial.SocialType.Twitter : ButtonShareSocial.SocialType.Facebook;
+            share.firebaseEventKey = "share_" + name;
+            button.onClick.AddListener(share.OnClick);
+            return button;
+        }
+
+        /// <summary>The medal congratulations popup that the medal bar opens when the run passes the best score's medal.</summary>
+        static GameObject MakeShowRanking()
+        {
+            CanvasShowRanking popup = Popup<CanvasShowRanking>("CanvasShowRanking", out Transform main);
+            popup.txtCongrat = Txt(main, "TextCongrat");
+            popup.txtBastOnBest = Txt(main, "TextBasedOnBest");
+            popup.txtDescription = Txt(main, "TextDescription");
+            popup.imgPreviousMedal = Img(main, "MedalPrevious");
+            popup.imgCurrentMedal = Img(main, "MedalCurrent");
+            popup.imgNextMedal = Img(main, "MedalNext");
+            popup.lightEffectPrefab = EngineHost.Prefab(LightEffect);
+            Btn(main, "ButtonOk", "OK");
             return popup.gameObject;
         }
 

@@ -112,6 +112,8 @@ namespace Player
             cmg.medalHighest = Img(bar, "MedalHighest");
             cmg.listMedalEnable = new List<Sprite>(Sprites("Sprites/Medal/Enable", 7));
             cmg.listMedalDisable = new List<Sprite>(Sprites("Sprites/Medal/Disable", 7));
+            cmg.lighEffectPrefab = EngineHost.Prefab(LightEffect);
+            cmg.canvasCongratulationsPrefab = EngineHost.Prefab(ShowRanking);
         }
 
         /// <summary>The combo message image (hidden) and two pictures for each combo size.</summary>

@@ -50,6 +50,11 @@ namespace Player
             Function<ButtonRate>(panel, "ButtonRate");
             Function<ButtonRemoveAds>(panel, "ButtonRemoveAds");
             Function<ButtonLeaderboard>(panel, "ButtonLeaderboard");
+            GamePrefabs.Share<ButtonShareTwitter>(panel, "ButtonShareTwitter", false);
+            Button shareFacebook = Build.Button(panel, "ButtonShareFacebook");
+            ButtonShareFacebook facebook = shareFacebook.gameObject.AddComponent<ButtonShareFacebook>();
+            facebook.textNumHats = Build.Label(shareFacebook.transform, "TextNumHats");
+            shareFacebook.onClick.AddListener(facebook.OnClick);
 
             Button gift = Build.Button(panel, "ButtonGift");
             ButtonGift buttonGift = gift.gameObject.AddComponent<ButtonGift>();
@@ -148,6 +153,10 @@ namespace Player
             Build.Art(vibrate);
             vibration.onClick.AddListener(vibrate.OnClick);
             Build.Button(panel, "ButtonRemoveAds", popup.ButtonRemoveAds);
+            toggles.buttonFb = Build.Button(panel, "ButtonFb", () => toggles.ShareFacebook(VersionConfig.SHARE_SOCIAL_HASHTAG));
+            toggles.buttonTwitter = Build.Button(panel, "ButtonTwitter", () => toggles.ShareTwitter(VersionConfig.SHARE_SOCIAL_HASHTAG));
+            Build.Label(Build.Ui("Hat", toggles.buttonFb.transform).transform, "Text");
+            Build.Label(Build.Ui("Hat", toggles.buttonTwitter.transform).transform, "Text");
             Function<ButtonRate>(panel, "ButtonRate");
             Function<ButtonLeaderboard>(panel, "ButtonLeaderboard");
             Build.Button(panel, "ButtonClose", popup.ButtonClose);

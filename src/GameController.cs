@@ -1581,6 +1581,10 @@ public class GameController : MonoBehaviour
         {
             pointsScored += score;
             ShowPointsScored(score);
+            if (CanvasMainGame.instance != null)
+            {
+                CanvasMainGame.instance.UpdateValueProgressBar(score);
+            }
 
             if (pointsScored > bestScore)
             {

@@ -31,7 +31,7 @@ public class SoundMusicToogle : MonoBehaviour
     GameObject hatFb;
     GameObject hatTwitter;
 
-    public static bool didShareSocial;
+    public static bool didShareSocial { get { return ButtonShareSocial.didShareSocial; } set { ButtonShareSocial.didShareSocial = value; } }
 
     // Use this for initialization
     void Start()
