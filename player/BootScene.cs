@@ -40,6 +40,7 @@ namespace Player
             global.canvasPopupWatchAdsTempPrefab = EngineHost.Prefab(MainMenuScene.PopupWatchAdsTempPath);
             global.canvasPopupWatchAdsX2Prefab = EngineHost.Prefab(MainMenuScene.PopupWatchAdsX2Path);
             global.canvasTutorialPrefab = EngineHost.Prefab("Prefab/CanvasTutorial");
+            global.canvasRankingNotification = EngineHost.Prefab(GamePrefabs.ShowNoti);
 
             Canvas loading = Build.Canvas("CanvasLoading", services.transform);
             Build.Label(loading.transform, "TextLoading", "Loading...");

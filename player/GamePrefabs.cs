@@ -22,6 +22,8 @@ namespace Player
         public const string CanvasTutorialDoubleCross = "Scene/CanvasTutorialDoubleCross";
         public const string LightEffect = "Scene/LightEffect";
         public const string ShowRanking = "Scene/CanvasShowRanking";
+        public const string ShowNoti = "Prefab/CanvasShowNoti";
+        public const string YourRanking = "Prefab/CanvasYourRanking";
 
         public static void Register()
         {
@@ -57,6 +59,8 @@ namespace Player
             EngineHost.RegisterPrefab(CanvasTutorialDoubleCross, () => MakeTutorial("CanvasTutorialDoubleCross"));
             EngineHost.RegisterPrefab(LightEffect, () => Img(null, "LightEffect").gameObject);
             EngineHost.RegisterPrefab(ShowRanking, MakeShowRanking);
+            EngineHost.RegisterPrefab(ShowNoti, MakeShowNoti);
+            EngineHost.RegisterPrefab(YourRanking, MakeYourRanking);
         }
 
         // ---- shared pieces, also used by the scene builders ----
@@ -312,6 +316,42 @@ namespace Player
             popup.imgCurrentMedal = Img(main, "MedalCurrent");
             popup.imgNextMedal = Img(main, "MedalNext");
             popup.lightEffectPrefab = EngineHost.Prefab(LightEffect);
+            Btn(main, "ButtonOk", "OK");
+            return popup.gameObject;
+        }
+
+        /// <summary>The ranking notice; when it closes it opens the your-ranking panel.</summary>
+        static GameObject MakeShowNoti()
+        {
+            CanvasShowNoti popup = Popup<CanvasShowNoti>("CanvasShowNoti", out Transform main);
+            popup.txtDescription = Txt(main, "TextDescription", "See where your best score ranks!");
+            popup.listMedalEnable = new List<Sprite>(Sprites("Sprites/Medal/Enable", 7));
+            popup.listMedalDisable = new List<Sprite>(Sprites("Sprites/Medal/Disable", 7));
+            popup.prefabPanelYourRanking = EngineHost.Prefab(YourRanking);
+            Btn(main, "ButtonCheckItNow", "CHECK IT NOW");
+            return popup.gameObject;
+        }
+
+        /// <summary>The your-ranking panel: a row of seven medals scrolled to the earned one.</summary>
+        static GameObject MakeYourRanking()
+        {
+            CanvasYourRanking popup = Popup<CanvasYourRanking>("CanvasYourRanking", out Transform main);
+            popup.txtCongrat = Txt(main, "TextCongrat");
+            popup.txtBastOnBest = Txt(main, "TextBasedOnBest");
+            popup.txtDescription = Txt(main, "TextDescription");
+            popup.listMedalEnable = new List<Sprite>(Sprites("Sprites/Medal/Enable", 7));
+            popup.listMedalDisable = new List<Sprite>(Sprites("Sprites/Medal/Disable", 7));
+            popup.lightEffectPrefab = EngineHost.Prefab(LightEffect);
+            ScrollViewController scroll = UI("ScrollView", main, 1000, 300).AddComponent<ScrollViewController>();
+            scroll.panel = UI("Panel", scroll.transform, 1400, 300).GetComponent<RectTransform>();
+            scroll.center = UI("Center", scroll.transform).GetComponent<RectTransform>();
+            scroll.imgs = new Image[7];
+            for (int i = 0; i < 7; i++)
+            {
+                scroll.imgs[i] = Img(scroll.panel, "Medal" + i);
+                scroll.imgs[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(200 * i, 0);
+            }
+            popup.scrollView = scroll;
             Btn(main, "ButtonOk", "OK");
             return popup.gameObject;
         }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Firebase.Analytics;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -140,6 +141,28 @@ namespace Tests
                 Assert.Contains("You are in top 50%", shown);
                 Assert.Equal(bar.listMedalEnable[1], bar.medalCurrent.sprite);
                 Assert.Equal(bar.listMedalEnable[1], CanvasShowRanking.instance.imgCurrentMedal.sprite);
+            }
+        }
+
+        [Theory]
+        [InlineData(100, 0, "You are in top 100%")]
+        [InlineData(101, 1, "You are in top 50%")]
+        [InlineData(600, 2, "You are in top 30%")]
+        [InlineData(4001, 6, "You are in top 1%")]
+        public void RankingNoticeOpensYourRankingForTheBestScoresMedal(int best, int medal, string top)
+        {
+            using (Play play = Play.AtMainMenu())
+            {
+                GameData.GetSharedGamedata().bestScored = best;
+                UnityEngine.Object.Instantiate(GlobalServices.shareInstance.canvasRankingNotification);
+                string shown = play.Run("wait 1", "click CanvasShowNoti.ButtonCheckItNow", "wait 3", "show");
+                Assert.Contains("CanvasYourRanking(Clone)", shown);
+                Assert.Contains(top, shown);
+                CanvasYourRanking ranking = CanvasYourRanking.instance;
+                Image[] medals = ranking.scrollView.imgs;
+                Assert.Equal(ranking.listMedalEnable[medal], medals[medal].sprite);
+                Assert.Equal(medal < 6 ? ranking.listMedalDisable[medal + 1] : ranking.listMedalEnable[6], medals[Math.Min(medal + 1, 6)].sprite);
+                Assert.Equal(-200 * medal, ranking.scrollView.panel.anchoredPosition.x, 1);
             }
         }
 
