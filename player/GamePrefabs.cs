@@ -20,6 +20,10 @@ namespace Player
         public const string BlockHex = "Scene/BlockHex";
         public const string CanvasTutorial = "Prefab/CanvasTutorial";
         public const string CanvasTutorialDoubleCross = "Scene/CanvasTutorialDoubleCross";
+        public const string LightEffect = "Scene/LightEffect";
+        public const string ShowRanking = "Scene/CanvasShowRanking";
+        public const string ShowNoti = "Prefab/CanvasShowNoti";
+        public const string YourRanking = "Prefab/CanvasYourRanking";
 
         public static void Register()
         {
@@ -53,6 +57,10 @@ namespace Player
             EngineHost.RegisterPrefab("Prefab/MessageDailyModeNoMoves", () => WorldMessage("MessageDailyModeNoMoves", "NO MORE MOVES!"));
             EngineHost.RegisterPrefab(CanvasTutorial, () => MakeTutorial("CanvasTutorial"));
             EngineHost.RegisterPrefab(CanvasTutorialDoubleCross, () => MakeTutorial("CanvasTutorialDoubleCross"));
+            EngineHost.RegisterPrefab(LightEffect, () => Img(null, "LightEffect").gameObject);
+            EngineHost.RegisterPrefab(ShowRanking, MakeShowRanking);
+            EngineHost.RegisterPrefab(ShowNoti, MakeShowNoti);
+            EngineHost.RegisterPrefab(YourRanking, MakeYourRanking);
         }
 
         // ---- shared pieces, also used by the scene builders ----
@@ -262,6 +270,7 @@ namespace Player
             Btn(over, "ButtonRestart", "RESTART");
             Btn(over, "ButtonHome", "HOME");
             Button selectMode = Btn(over, "ButtonSelectMode", "MODES");
+            popup.buttonShareFb = Share<ButtonShareFB>(over, "ButtonShareFB", true);
             popup.gameObject.AddComponent<Animator>().AddEvent("", 1f, "ShowPanel");
             if (popup is CanvasGameOverContinue cont)
             {
@@ -279,6 +288,71 @@ namespace Player
                 cont.buttonNo = Btn(panel, "ButtonNo", "NO, THANKS");
                 UI("PanelDisable", panel).SetActive(false);
             }
+            return popup.gameObject;
+        }
+
+        /// <summary>A share button (its reward count in child 0) whose script is its onClick.</summary>
+        public static Button Share<T>(Transform parent, string name, bool screenshot) where T : ButtonShareSocial
+        {
+            Button button = Btn(parent, name);
+            Txt(Img(button.transform, "Hat").transform, "Text", "+1");
+            T share = button.gameObject.AddComponent<T>();
+            share.haveReward = true;
+            share.hasScreenshot = screenshot;
+            share.socialType = typeof(T) == typeof(ButtonShareTwitter) ? ButtonShareSocial.SocialType.Twitter : ButtonShareSocial.SocialType.Facebook;
+            share.firebaseEventKey = "share_" + name;
+            button.onClick.AddListener(share.OnClick);
+            return button;
+        }
+
+        /// <summary>The medal congratulations popup that the medal bar opens when the run passes the best score's medal.</summary>
+        static GameObject MakeShowRanking()
+        {
+            CanvasShowRanking popup = Popup<CanvasShowRanking>("CanvasShowRanking", out Transform main);
+            popup.txtCongrat = Txt(main, "TextCongrat");
+            popup.txtBastOnBest = Txt(main, "TextBasedOnBest");
+            popup.txtDescription = Txt(main, "TextDescription");
+            popup.imgPreviousMedal = Img(main, "MedalPrevious");
+            popup.imgCurrentMedal = Img(main, "MedalCurrent");
+            popup.imgNextMedal = Img(main, "MedalNext");
+            popup.lightEffectPrefab = EngineHost.Prefab(LightEffect);
+            Btn(main, "ButtonOk", "OK");
+            return popup.gameObject;
+        }
+
+        /// <summary>The ranking notice; when it closes it opens the your-ranking panel.</summary>
+        static GameObject MakeShowNoti()
+        {
+            CanvasShowNoti popup = Popup<CanvasShowNoti>("CanvasShowNoti", out Transform main);
+            popup.txtDescription = Txt(main, "TextDescription", "See where your best score ranks!");
+            popup.listMedalEnable = new List<Sprite>(Sprites("Sprites/Medal/Enable", 7));
+            popup.listMedalDisable = new List<Sprite>(Sprites("Sprites/Medal/Disable", 7));
+            popup.prefabPanelYourRanking = EngineHost.Prefab(YourRanking);
+            Btn(main, "ButtonCheckItNow", "CHECK IT NOW");
+            return popup.gameObject;
+        }
+
+        /// <summary>The your-ranking panel: a row of seven medals scrolled to the earned one.</summary>
+        static GameObject MakeYourRanking()
+        {
+            CanvasYourRanking popup = Popup<CanvasYourRanking>("CanvasYourRanking", out Transform main);
+            popup.txtCongrat = Txt(main, "TextCongrat");
+            popup.txtBastOnBest = Txt(main, "TextBasedOnBest");
+            popup.txtDescription = Txt(main, "TextDescription");
+            popup.listMedalEnable = new List<Sprite>(Sprites("Sprites/Medal/Enable", 7));
+            popup.listMedalDisable = new List<Sprite>(Sprites("Sprites/Medal/Disable", 7));
+            popup.lightEffectPrefab = EngineHost.Prefab(LightEffect);
+            ScrollViewController scroll = UI("ScrollView", main, 1000, 300).AddComponent<ScrollViewController>();
+            scroll.panel = UI("Panel", scroll.transform, 1400, 300).GetComponent<RectTransform>();
+            scroll.center = UI("Center", scroll.transform).GetComponent<RectTransform>();
+            scroll.imgs = new Image[7];
+            for (int i = 0; i < 7; i++)
+            {
+                scroll.imgs[i] = Img(scroll.panel, "Medal" + i);
+                scroll.imgs[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(200 * i, 0);
+            }
+            popup.scrollView = scroll;
+            Btn(main, "ButtonOk", "OK");
             return popup.gameObject;
         }
 
