@@ -522,6 +522,10 @@ namespace Player
             {
                 throw new InvalidOperationException("no active object with " + typeName);
             }
+            if (target != null && target.GetComponent<Button>() != null && !target.GetComponent<Button>().interactable)
+            {
+                throw new InvalidOperationException(target.name + " is not interactable");
+            }
             ParameterInfo[] ps = method.GetParameters();
             object[] values = new object[ps.Length];
             for (int i = 0; i < ps.Length; i++)
