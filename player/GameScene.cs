@@ -99,6 +99,14 @@ namespace Player
             gc.canvasItems = CanvasRoot("CanvasItems");
             Items(gc.canvasItems.transform, out gc.textNumMagicHat, out gc.buttonRotates);
             blockList.buttonRotates = gc.buttonRotates;
+            // The toolbar toggle that takes the ads off for a while after videos.
+            Button adsOff = Btn(gc.canvasItems.transform, "ButtonTurnOffAds");
+            ToggleTurnOffAds toggle = adsOff.gameObject.AddComponent<ToggleTurnOffAds>();
+            toggle.imageOnOff = Img(adsOff.transform, "ImageOnOff");
+            toggle.imageNoti = Img(adsOff.transform, "ImageNoti");
+            toggle.textTime = Txt(adsOff.transform, "TextTurnOffAdsTime");
+            Build.Art(toggle);
+            adsOff.onClick.AddListener(toggle.OnClick);
             gc.bombCanvas = CanvasRoot("CanvasBomb");
         }
 

@@ -57,6 +57,7 @@ namespace Player
             buttonGift.imageGift = Build.Ui("ImageGift", gift.transform).AddComponent<Image>();
             buttonGift.textCountdown = Build.Label(gift.transform, "TextGiftCountdown");
             buttonGift.imageWatchVideo = Build.Ui("ImageWatchVideo", gift.transform).AddComponent<Image>();
+            buttonGift.imageWatchVideo.gameObject.SetActive(false);
             buttonGift.imageHaveGiftNoti = Build.Ui("ImageHaveGift", gift.transform).AddComponent<Image>();
             Build.Art(buttonGift);
             gift.onClick.AddListener(buttonGift.ReceiveGift);
@@ -188,6 +189,14 @@ namespace Player
             if (typeof(T) == typeof(CanvasShop))
             {
                 Build.Button(panel, "ButtonSubscriptionDetails", shop.ButtonSubcriptionDetails);
+                ButtonWatchRewardAds watch = Function<ButtonWatchRewardAds>(panel, "ButtonWatchRewardAds");
+                watch.textNumHat = Build.Label(watch.transform, "TextNumHatVideo");
+                // The temporary ad removal: the offer with its watch button, or the time left.
+                PanelRemoveAdsTemp temp = Build.Ui("PanelRemoveAdsTemp", panel).AddComponent<PanelRemoveAdsTemp>();
+                temp.textMessage = Build.Label(temp.transform, "TextRemoveAdsTemp");
+                temp.textTime = Build.Label(temp.transform, "TextRemoveAdsTempTime");
+                temp.textProgress = Build.Label(temp.transform, "TextRemoveAdsTempProgress");
+                temp.buttonWatchAds = Build.Button(temp.transform, "ButtonWatchAdsTemp", temp.WatchAds);
             }
             return shop.gameObject;
         }
@@ -204,7 +213,6 @@ namespace Player
         {
             CanvasAddMagicHat popup = Popup<CanvasAddMagicHat>("CanvasAddMagicHat");
             Transform panel = popup.panelMain.transform;
-            popup.textMessage = Build.Label(panel, "TextMessage");
             popup.hatGift = Build.Ui("HatGift", panel);
             popup.textNumHat = Build.Label(popup.hatGift.transform, "TextNumHatReceived");
             popup.textNumHatCurrent = Build.Label(panel, "TextNumHatCurrent");
