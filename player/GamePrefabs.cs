@@ -41,6 +41,7 @@ namespace Player
             EngineHost.RegisterPrefab("Prefab/CanvasGameOverWatchVideo", () => MakeGameOver("CanvasGameOverWatchVideo", true));
             EngineHost.RegisterPrefab("Prefab/CanvasPause", MakePause);
             EngineHost.RegisterPrefab("Prefab/CanvasMagicHatTutorial", MakeMagicHatTutorial);
+            EngineHost.RegisterPrefab("Scene/CanvasBuyMagicHat", MakeBuyMagicHat);
             EngineHost.RegisterPrefab("Prefab/PopupMagicHatAdd", MakePopupMagicHatAdd);
             EngineHost.RegisterPrefab("Prefab/PopupBoardClearedBonus", () => WorldMessage("PopupBoardClearedBonus", "BOARD CLEARED! +1000"));
             EngineHost.RegisterPrefab("Prefab/CanvasGameOverDailyMode FW", MakeDailyGameOver);
@@ -304,6 +305,18 @@ namespace Player
             popup.textPage = Txt(main, "TextPage", "1/2");
             popup.textNumHat = Txt(main, "TextNumHat", "x0");
             Btn(main, "ButtonNext", "NEXT");
+            return popup.gameObject;
+        }
+
+        /// <summary>The game scenes' hat shop (their canvasMagicHatShopPrefab): buy 3 hats, no ads, the hat tutorial, back.</summary>
+        static GameObject MakeBuyMagicHat()
+        {
+            CanvasBuyMagicHat popup = Popup<CanvasBuyMagicHat>("CanvasBuyMagicHat", out Transform main);
+            Txt(main, "TextTitle", "MAGIC HATS");
+            Btn(main, "ButtonBuyMagicHat", "BUY 3 MAGIC HATS");
+            Btn(main, "ButtonNoAds", "NO ADS");
+            Btn(main, "ButtonQuestion", "?");
+            Btn(main, "ButtonBack", "BACK");
             return popup.gameObject;
         }
 

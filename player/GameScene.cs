@@ -63,6 +63,7 @@ namespace Player
             gc.blockListMono = blockList;
             gc.bombPrefab = EngineHost.Prefab(GamePrefabs.Bomb);
             gc.canvasTutorialDoubleCrossPrefab = EngineHost.Prefab(CanvasTutorialDoubleCross);
+            gc.canvasMagicHatShopPrefab = EngineHost.Prefab("Scene/CanvasBuyMagicHat");
             BuildHat(gc.transform, out gc.magicHat, out gc.hatBounds, out gc.magicWandParent,
                 out gc.particleMagicHatApply, out gc.particleMagicHatAdd, out gc.animationMagicHatHalo, out gc.tutorialHand);
             gc.particleSystemCombo = Build.Obj("ParticleCombo", gc.transform).AddComponent<ParticleSystem>();

@@ -37,6 +37,7 @@ namespace Player
             gc.board = boardGo;
             gc.blockList = tray;
             gc.bombPrefab = EngineHost.Prefab(GamePrefabs.Bomb);
+            gc.canvasMagicHatShopPrefab = EngineHost.Prefab("Scene/CanvasBuyMagicHat");
             GameScene.BuildHat(gc.transform, out gc.magicHat, out gc.hatBounds, out gc.magicWandParent,
                 out gc.particleMagicHatApply, out gc.particleMagicHatAdd, out gc.animationMagicHatHalo, out gc.tutorialHand);
             gc.particleSystemCombo = Build.Obj("ParticleCombo", gc.transform).AddComponent<ParticleSystem>();
