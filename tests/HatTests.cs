@@ -94,16 +94,37 @@ namespace Tests
         {
             using (Play play = InGame(hex))
             {
+                play.Run("drag 2 hat");
                 SetPoints(hex, 999);
                 string flying = play.Run("drag 1 0 0", "show");
                 Assert.Contains("PopupMagicHatAdd(Clone)", flying);
-                Assert.Contains("magic hats: 3", flying);
+                Assert.Contains("magic hats: 2", flying);
                 string landed = play.Run("wait 2", "show");
                 Assert.DoesNotContain("PopupMagicHatAdd", landed);
-                Assert.Contains("TextNumMagicHat: 4", landed);
-                // The same thousand pays only once.
-                play.Run(hex ? "drag 2 -2 2" : "drag 2 5 5", "wait 2");
-                Assert.Equal(4, Hats);
+                Assert.Contains("TextNumMagicHat: 3", landed);
+                // The same thousand pays only once: the one-cell block (the hex tray moves it to slot 1) placed far away.
+                string before = play.Run("show");
+                string after = play.Run(hex ? "drag 1 0 -4" : "drag 2 9 9", "wait 2", "show");
+                Assert.NotEqual(before.Split("tray")[0], after.Split("tray")[0]);
+                Assert.Equal(3, Hats);
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ARestoredGameOwesNoHatForTheThousandsItHadAlreadyPassed(bool hex)
+        {
+            using (Play play = InGame(hex))
+            {
+                SetPoints(hex, 1500);
+                play.Run("drag 2 hat", "quit");
+                play.Start();
+                play.Run("click CanvasMainMenu.ButtonPlay " + (hex ? "true" : "false"), "click CanvasSelectMode.ButtonClassic");
+                Assert.Contains("TextPointsScored: 1500", play.Run("show"));
+                play.Run("drag 2 0 0", "wait 2");
+                Assert.Contains("TextPointsScored: 1501", play.Run("show"));
+                Assert.Equal(2, Hats);
             }
         }
 
@@ -125,13 +146,15 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void TheHatTutorialPagesThroughAndCloses()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheHatTutorialPagesThroughAndCloses(bool hex)
         {
-            using (Play play = InGame(false))
+            using (Play play = InGame(hex))
             {
                 Hats = 0;
-                play.Run("click GameController.ButtonMagicHat", "click CanvasBuyMagicHat.ButtonQuestion");
+                play.Run("drag 1 hat", "click CanvasBuyMagicHat.ButtonQuestion");
                 string page1 = play.Run("show");
                 Assert.Contains("TextPage: 1/2", page1);
                 Assert.Contains("TextNumHat: x0", page1);
@@ -178,6 +201,17 @@ namespace Tests
                 Assert.DoesNotContain("declined", paid);
                 Assert.Contains("TextNumMagicHat: 3", paid);
                 Assert.Equal(3, Hats);
+            }
+        }
+
+        [Fact]
+        public void APaidPurchaseOnTheMenuUpdatesTheTaggedHatLabel()
+        {
+            using (Play play = Play.AtMainMenu())
+            {
+                UnityEngine.Purchasing.StoreStandIn.Paying = true;
+                GlobalServices.shareInstance.inAppPurchaser.Buy3MagicHats();
+                Assert.Contains("TextNumHat: 6", play.Run("wait 1", "show"));
             }
         }
 
