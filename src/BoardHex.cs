@@ -411,9 +411,9 @@ public class BoardHex : MonoBehaviour
     {
         int fillCount = 0;
         BlockHex blockHex = block.GetComponent<BlockHex>();
-        // Classic tries rotations 0 to 5, i.e. all six 60-degree turns. Other modes only try the
-        // block as shown.
-        int nRotate = (GameController.gameMode == GameController.GameMode.Classic) ? 5 : 0;
+        // The rotate mode tries rotations 0 to 5, i.e. all six 60-degree turns. Other modes only try
+        // the block as shown.
+        int nRotate = (GameControllerHex.gameMode == GameController.GameMode.CanRotate) ? 5 : 0;
         for (int q = -N; q <= N; q++)
         {
             int r1 = Mathf.Max(-N, -q - N);
@@ -477,14 +477,14 @@ public class BoardHex : MonoBehaviour
             for (int q = -n; q <= n && !blockFound; q++)
             {
                 int r1 = Mathf.Max(-n, -q - n);
-                int r2 = Mathf.Min(N, -q + n);
+                int r2 = Mathf.Min(n, -q + n);
                 for (int r = r1; r <= r2 && !blockFound; r++)
                 {
                     int s = -q - r;
                     Hex hexCenter = new Hex(q, r, s);
 
                     Hex[] rotatePoints = blockHex.blockInfo.points;
-                    int nRotate = (GameControllerHex.gameMode == GameController.GameMode.Classic) ? 5 : 0;
+                    int nRotate = (GameControllerHex.gameMode == GameController.GameMode.CanRotate) ? 5 : 0;
                     for (int i = 0; i <= nRotate; i++)
                     {
                         if (i > 0)

@@ -969,13 +969,13 @@ public class GameControllerHex : MonoBehaviour {
             Instantiate(canvasGameOverUseHatPrefab);
             // useHat is static, so the popup reads it after it is created.
             CanvasGameOverContinue.useHat = true;
-            ProgressData.SaveGameProgress1010(null);
+            SaveGameProgress(null);
         }
         else if (GoogleMobileAdsDemoScript.instance.IsRewardAdsLoaded() && !didWatchAd)
         {
             Instantiate(canvasGameOverUseHatPrefab);
             CanvasGameOverContinue.useHat = false;
-            ProgressData.SaveGameProgress1010(null);
+            SaveGameProgress(null);
         }
         else
         {
