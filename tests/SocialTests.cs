@@ -33,6 +33,17 @@ namespace Tests
             return GameData.GetSharedGamedata().numMagicHat;
         }
 
+        /// <summary>Back from the share app; a reward popup that opens is claimed.</summary>
+        static void Return(Play play)
+        {
+            int popups = UnityEngine.Object.FindObjectsOfType<CanvasAddMagicHat>().Length;
+            play.Run("pause", "resume");
+            if (UnityEngine.Object.FindObjectsOfType<CanvasAddMagicHat>().Length > popups)
+            {
+                play.Run("click CanvasAddMagicHat.ButtonOK");
+            }
+        }
+
         [Fact]
         public void LeaderboardButtonsSignInShowTheBoardsAndPostTheBacklogOnce()
         {
@@ -90,9 +101,10 @@ namespace Tests
                 string shared = play.Run(share);
                 Assert.Contains("details?id=" + Application.identifier + "&hashtags=fillwoodenblock", shared);
                 Assert.Equal(hats, Hats());
-                play.Run("pause", "resume");
+                Return(play);
                 Assert.Equal(hats + 1, Hats());
-                play.Run(share.Last(), "pause", "resume");
+                play.Run(share.Last());
+                Return(play);
                 Assert.Equal(hats + hatsAfterThreeShares - 4, Hats());
                 // The wait has passed: the next share pays again.
                 foreach (string key in new[] { "share_fb_time", "share_twitter_time" })
@@ -102,7 +114,8 @@ namespace Tests
                         PlayerPrefs.SetString(key, DateTime.Now.AddHours(-1).ToBinary().ToString());
                     }
                 }
-                play.Run(share.Last(), "pause", "resume");
+                play.Run(share.Last());
+                Return(play);
                 Assert.Equal(hats + hatsAfterThreeShares - 3, Hats());
             }
         }
@@ -120,7 +133,9 @@ namespace Tests
                 Assert.Equal(Path.Combine(play.DataDir, "screenshot.png"), file);
                 Assert.Equal("1234", GlobalServices.shareInstance.screenshotCapturerSquare.textScore.text);
                 Assert.False(GlobalServices.shareInstance.screenshotCapturerSquare.gameObject.activeSelf);
-                play.Run("pause", "resume", "click ButtonShareFB.OnClick", "pause", "resume");
+                Return(play);
+                play.Run("click ButtonShareFB.OnClick");
+                Return(play);
                 Assert.Equal(hats + 2, Hats());
             }
         }
