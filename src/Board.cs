@@ -472,7 +472,8 @@ public class Board : MonoBehaviour {
 			// counter resets to zero.
 			if (bombGenerateCount == 5) {
 				bombGenerateCount = 0;
-				RandomOneFilledTile().GetComponent<Tile>().SetHaveBomb();
+				GameObject tileBomb = RandomOneFilledTile();
+				if (tileBomb) tileBomb.GetComponent<Tile>().SetHaveBomb();
 			}
 		}
 
@@ -480,12 +481,15 @@ public class Board : MonoBehaviour {
     }
 
     /// <summary>
-    /// Loops until it finds a filled tile without a bomb, so it never returns if none exists;
-    /// SetSelectedBlock calls it only after a placement, which leaves filled tiles.
+    /// Loops until it finds a filled tile without a bomb; null when none exists (e.g. a board
+    /// just cleared).
     /// </summary>
     public GameObject RandomOneFilledTile() {
         int rndX = 0, rndY = 0;
         GameObject tileRnd = null;
+        bool anyFree = false;
+        foreach (GameObject t in matrixFill) if (t && !t.GetComponent<Tile>().isHaveBomb) anyFree = true;
+        if (!anyFree) return null;
 
         do {
             rndX = Random.Range(0, matrixFill.GetLength(0));
@@ -501,15 +505,14 @@ public class Board : MonoBehaviour {
 
     /// <summary>
     /// Returns true once the block fits in at least two spots, which means at least two top-left
-    /// cells since rotation is off here. TimeMode always returns true first, so angleRotate is
-    /// always 0 below.
+    /// cells, or in the rotate mode two spots or turns. TimeMode always returns true first.
     /// </summary>
     public bool CanFillMoreThanOnePos(GameObject block) {
         if (GameController.gameMode == GameController.GameMode.TimeMode) {
             return true;
         }
         int count = 0;
-        int angleRotate = GameController.gameMode == GameController.GameMode.TimeMode ? 3 : 0;
+        int angleRotate = GameController.gameMode == GameController.GameMode.CanRotate ? 3 : 0;
         Block blockComponent = block.GetComponent<Block>();
         for (int i = 0; i < matrixFill.GetLength(0); i++) {
             for (int j = 0; j < matrixFill.GetLength(1); j++) {
@@ -540,7 +543,7 @@ public class Board : MonoBehaviour {
 
     /// <summary>
     /// Reports, for each block in the list, whether it fits anywhere, and returns the last block
-    /// that fits, with the first spot found for it. A null result means no block fits. In TimeMode
+    /// that fits, with the first spot found for it. A null result means no block fits. In CanRotate
     /// each of the four rotations is tried, and nStepRotate records how many 90-degree turns the
     /// fit needed.
     /// </summary>
@@ -557,7 +560,7 @@ public class Board : MonoBehaviour {
                 for (int i = 0; i < matrixFill.GetLength(0) && !canFillIn; i++) {
                     for (int j = 0; j < matrixFill.GetLength(1) && !canFillIn; j++) {
                         Vector2 topLeftIndex = new Vector2(i, j);
-                        if (GameController.gameMode == GameController.GameMode.TimeMode) {
+                        if (GameController.gameMode == GameController.GameMode.CanRotate) {
                             GameObject[,] blockMatrix = blockComponent.matrix;
                             for (int k = 0; k <= 3; k++) {
                                 if (CheckBlockCanFillInBoardWithIndex(blockMatrix, new Vector2(i, j))) {

@@ -374,7 +374,8 @@ public class BoardHex : MonoBehaviour
                 if (bombGenerateCount == 5)
                 {
                     bombGenerateCount = 0;
-                    RandomOneFilledTile().GetComponent<TileHex>().SetHaveBomb();
+                    GameObject tileBomb = RandomOneFilledTile();
+                    if (tileBomb) tileBomb.GetComponent<TileHex>().SetHaveBomb();
                 }
             }
         }
@@ -385,6 +386,9 @@ public class BoardHex : MonoBehaviour
     public GameObject RandomOneFilledTile()
     {
         GameObject tile = null;
+        bool anyFree = false;
+        foreach (GameObject t in hexMatrixFill) if (t && !t.GetComponent<TileHex>().isHaveBomb) anyFree = true;
+        if (!anyFree) return null;
         do
         {
             int q = Random.Range(-N, N + 1);
