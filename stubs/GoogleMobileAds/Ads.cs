@@ -178,7 +178,7 @@ namespace GoogleMobileAds.Api
             AllInOneMainThreadDispatcher.Later(() =>
             {
                 Debug.Log("[ads] rewarded video rewarded and closed");
-                OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+                OnAdRewarded?.Invoke(this, new Reward());
                 OnAdClosed?.Invoke(this, EventArgs.Empty);
             });
         }

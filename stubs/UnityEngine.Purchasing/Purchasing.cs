@@ -16,7 +16,7 @@ namespace UnityEngine.Purchasing
     /// Host side, not part of the store's API: nothing in src or the player sets it.
     public static class StoreStandIn
     {
-        /// When true, purchases are paid: ProcessPurchase gets the product with a receipt.
+        /// When true, purchases are paid: ProcessPurchase gets the product.
         public static bool Paying;
     }
 
@@ -61,9 +61,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; internal set; }
         public ProductMetadata metadata { get; internal set; }
         public bool availableToPurchase { get; internal set; }
-        public bool hasReceipt { get { return receipt != null; } }
-        public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
     }
 
     public class ProductCollection
@@ -169,7 +166,6 @@ namespace UnityEngine.Purchasing
         {
             readonly IStoreListener listener;
             readonly ProductCollection collection = new ProductCollection();
-            int transactions;
 
             public Store(IStoreListener listener)
             {
@@ -192,8 +188,6 @@ namespace UnityEngine.Purchasing
                         listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                         return;
                     }
-                    product.transactionID = "standin." + (++transactions);
-                    product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
                     Debug.Log("[iap] paid " + product.definition.id);
                     listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
                 });

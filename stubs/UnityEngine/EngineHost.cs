@@ -104,7 +104,6 @@ namespace UnityEngine
             return p;
         }
 
-        public static bool HasScene(string name) { return scenes.ContainsKey(name); }
 
         /// <summary>Loads a scene now (the boot scene), destroying every object not kept by DontDestroyOnLoad.</summary>
         public static void LoadSceneNow(string name)
@@ -186,7 +185,7 @@ namespace UnityEngine
         /// <summary>The touches Input.touches returns for the next frame.</summary>
         public static void SetTouches(params Touch[] touches) { nextTouches = touches ?? new Touch[0]; }
 
-        /// <summary>The key is pressed and released in the next frame: GetKeyDown and GetKeyUp are true for it then.</summary>
+        /// <summary>The key is pressed and released in the next frame: GetKeyUp is true for it then.</summary>
         public static void PressKey(KeyCode key) { nextKeys.Add(key); }
 
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour.</summary>
