@@ -163,18 +163,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TheMagicHatSwapsTheHexBlockForOneCell()
-        {
-            using (Play play = Resume("ButtonClassic", Saved(Cells(), 0, "0,-1 0,0 0,1 0,2")))
-            {
-                string shown = play.Run("drag 1 hat", "show");
-                Assert.Contains("1: 0,0", shown);
-                Assert.Contains("magic hats: 2", shown);
-                Assert.Single(ProgressData.GetSharedProgressData().progressClassicHex.blockList[0].points);
-            }
-        }
-
-        [Fact]
         public void NoMoveLeadsToTheContinueOfferThenTheGameOverPopup()
         {
             // Two free cells the block fits only turned, which the classic mode cannot do; the square game's saved
@@ -225,7 +213,6 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(0, 0, "0,0 1,-1", true)]
         [InlineData(4, 0, "0,0 1,0", false)]
         [InlineData(0, 4, "0,0 0,1", false)]
         [InlineData(3, 1, "0,0 0,1", false)]

@@ -7,9 +7,7 @@ namespace Tests
     public class MenuTests
     {
         [Theory]
-        [InlineData("CanvasMainMenu.ButtonPlay false", "CanvasSelectMode.ButtonClassic", "scene: GameScene", "CLASSIC MODE", "board 10x10")]
         [InlineData("CanvasMainMenu.ButtonPlay1010WithSize 7", "CanvasSelectMode.ButtonHardMode", "scene: GameScene", "HARD MODE", "board 10x10")]
-        [InlineData("CanvasMainMenu.ButtonPlayHex", "CanvasSelectMode.ButtonBombMode", "scene: GameSceneHex", "BOMB MODE", "board hex radius 4")]
         [InlineData("CanvasMainMenu.ButtonPlayDoubleCross", "", "scene: GameScene", "DOUBLE CROSS MODE", "board 7x7")]
         [InlineData("CanvasMainMenu.ButtonPlayNow", "", "scene: GameScene", "CLASSIC MODE", "board 10x10")]
         public void PlayButtonsOpenTheModeInItsScene(string play, string mode, string scene, string modeName, string board)

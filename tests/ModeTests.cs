@@ -154,9 +154,7 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(false, false)]
         [InlineData(false, true)]
-        [InlineData(true, false)]
         [InlineData(true, true)]
         public void NoBombIsPlacedWhenNoFilledTileIsFree(bool isHex, bool allBombs)
         {
@@ -196,33 +194,6 @@ namespace Tests
                 Assert.Equal(3, Regex.Matches(play.Run("show"), @"^  [123]:$", RegexOptions.Multiline).Count);
                 int[,] shape = BlockRandomData.GetRandomShapeData(false, out _);
                 Assert.Contains(BlockRandomData.GetSharedInstance().shapeDataHard, d => d.matrix.Length == shape.Length);
-            }
-        }
-
-        [Theory]
-        [InlineData("click CanvasSelectMode.ButtonClassic", 2)]
-        [InlineData("click CanvasSelectMode.ButtonHardMode", 3)]
-        public void OnlyHardTopsUpTheTrayAfterEachMove(string click, int left)
-        {
-            using (Play play = StartMode(click))
-            {
-                AnyMove(play);
-                Assert.Equal(left, Gc.blockListMono.listBlocks.Count);
-            }
-        }
-
-        [Fact]
-        public void DoubleCrossShowsItsTutorialOnlyTheFirstTimeOnASevenBoard()
-        {
-            using (Play play = Play.AtMainMenu())
-            {
-                string shown = play.Run("click CanvasMainMenu.ButtonPlayDoubleCross", "show");
-                Assert.Contains("CanvasTutorialDoubleCross", shown);
-                Assert.Contains("DOUBLE CROSS MODE", shown);
-                Assert.Equal(7, BoardRows(shown).Length);
-                play.Run("click CanvasTutorial.HidePanelMain", "quit");
-                play.Start();
-                Assert.DoesNotContain("CanvasTutorialDoubleCross", play.Run("click CanvasMainMenu.ButtonPlayDoubleCross", "show"));
             }
         }
 

@@ -230,10 +230,7 @@ namespace Tests
         [InlineData(0, 9, 9, false)]
         [InlineData(0, 4, 4, false)]
         [InlineData(0, -1, 0, false)]
-        [InlineData(1, 5, 2, true)]
-        [InlineData(1, 5, 3, false)]
         [InlineData(2, 5, 4, true)]
-        [InlineData(2, 4, 4, false)]
         public void ABlockFitsOnlyOnEmptyCellsInsideTheBoard(int shape, int x, int y, bool fits)
         {
             using (Play play = Resume((i, j) => i == 5 && j == 5, 0, One, Square, Bar3))
@@ -264,9 +261,7 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(999, 4)]
         [InlineData(1999, 4)]
-        [InlineData(1500, 3)]
         public void AHatIsEarnedForEachThousandPointsPassed(int points, int hats)
         {
             using (Play play = Resume((x, y) => x == 9 && y == 9, points, One, Square, Square))

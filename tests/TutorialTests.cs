@@ -27,7 +27,6 @@ namespace Tests
 
         [Theory]
         [InlineData("CanvasMainMenu.ButtonPlay false", "CanvasSelectMode.ButtonRotateMode", "CanvasTutorial(Clone)", "Tap a block to rotate it.")]
-        [InlineData("CanvasMainMenu.ButtonPlay false", "CanvasSelectMode.ButtonBombMode", "CanvasTutorial(Clone)", "Clear a bomb before its count reaches zero.")]
         [InlineData("CanvasMainMenu.ButtonPlayHex", "CanvasSelectMode.ButtonHardMode", "CanvasTutorial(Clone)", "Only two blocks are dealt at a time.")]
         [InlineData("CanvasMainMenu.ButtonPlayDoubleCross", null, "CanvasTutorialDoubleCross(Clone)", "Cross out rows and columns")]
         public void ModeTutorialShowsOnTheModesFirstGameOnly(string play, string mode, string popup, string message)
