@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Player
@@ -89,8 +90,8 @@ namespace Player
             return image;
         }
 
-        /// <summary>A button with its image and a caption text child.</summary>
-        public static Button Btn(Transform parent, string name, string caption = null)
+        /// <summary>A button with its image, a caption text child and the handler that the scene gives its onClick.</summary>
+        public static Button Btn(Transform parent, string name, string caption = null, UnityAction onClick = null)
         {
             Image image = Img(parent, name);
             Button button = image.gameObject.AddComponent<Button>();
@@ -98,6 +99,10 @@ namespace Player
             if (caption != null)
             {
                 Txt(button.transform, "Text", caption);
+            }
+            if (onClick != null)
+            {
+                button.onClick.AddListener(onClick);
             }
             return button;
         }
@@ -268,25 +273,25 @@ namespace Player
             popup.textFinalPoints = Txt(over, "TextFinalPoints", "0");
             Txt(over, "TextBestLabel", "BEST");
             popup.textBest = Txt(over, "TextBest", "0");
-            Btn(over, "ButtonRestart", "RESTART");
-            Btn(over, "ButtonHome", "HOME");
-            Button selectMode = Btn(over, "ButtonSelectMode", "MODES");
+            Btn(over, "ButtonRestart", "RESTART", popup.RestartGame);
+            Btn(over, "ButtonHome", "HOME", popup.BackToHome);
+            Button selectMode = Btn(over, "ButtonSelectMode", "MODES", popup.ShowSelectModes);
             popup.buttonShareFb = Share<ButtonShareFB>(over, "ButtonShareFB", true);
             popup.gameObject.AddComponent<Animator>().AddEvent("", 1f, "ShowPanel");
             if (popup is CanvasGameOverContinue cont)
             {
                 cont.panelGameOver = over.gameObject;
                 cont.buttonSelectMode = selectMode;
-                cont.buttonHomeTop = Btn(over, "ButtonHomeTop", "HOME");
+                cont.buttonHomeTop = Btn(over, "ButtonHomeTop", "HOME", popup.BackToHome);
                 cont.buttonRate = Btn(over, "ButtonRate", "RATE US");
                 cont.buttonHomeTop.gameObject.SetActive(false);
                 cont.buttonRate.gameObject.SetActive(false);
                 Transform panel = UI("PanelContinue", main, 1000, 1200).transform;
                 cont.panelContinue = panel.gameObject;
                 Txt(panel, "TextContinue", "CONTINUE?");
-                cont.buttonHat = Btn(panel, "ButtonHat", "USE A MAGIC HAT");
-                cont.buttonVideo = Btn(panel, "ButtonVideo", "WATCH A VIDEO");
-                cont.buttonNo = Btn(panel, "ButtonNo", "NO, THANKS");
+                cont.buttonHat = Btn(panel, "ButtonHat", "USE A MAGIC HAT", cont.ButtonUseMagicHat);
+                cont.buttonVideo = Btn(panel, "ButtonVideo", "WATCH A VIDEO", cont.ButtonWatchVideo);
+                cont.buttonNo = Btn(panel, "ButtonNo", "NO, THANKS", cont.ButtonNo);
                 UI("PanelDisable", panel).SetActive(false);
             }
             return popup.gameObject;
@@ -317,7 +322,7 @@ namespace Player
             popup.imgCurrentMedal = Img(main, "MedalCurrent");
             popup.imgNextMedal = Img(main, "MedalNext");
             popup.lightEffectPrefab = EngineHost.Prefab(LightEffect);
-            Btn(main, "ButtonOk", "OK");
+            Btn(main, "ButtonOk", "OK", popup.ButtonOk);
             return popup.gameObject;
         }
 
@@ -329,7 +334,7 @@ namespace Player
             popup.listMedalEnable = new List<Sprite>(Sprites("Sprites/Medal/Enable", 7));
             popup.listMedalDisable = new List<Sprite>(Sprites("Sprites/Medal/Disable", 7));
             popup.prefabPanelYourRanking = EngineHost.Prefab(YourRanking);
-            Btn(main, "ButtonCheckItNow", "CHECK IT NOW");
+            Btn(main, "ButtonCheckItNow", "CHECK IT NOW", popup.ButtonCheckItNow);
             return popup.gameObject;
         }
 
@@ -353,7 +358,7 @@ namespace Player
                 scroll.imgs[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(200 * i, 0);
             }
             popup.scrollView = scroll;
-            Btn(main, "ButtonOk", "OK");
+            Btn(main, "ButtonOk", "OK", popup.ButtonOk);
             return popup.gameObject;
         }
 
@@ -361,12 +366,12 @@ namespace Player
         {
             CanvasPause pause = Popup<CanvasPause>("CanvasPause", out Transform main);
             Txt(main, "TextTitle", "PAUSED");
-            Btn(main, "ButtonResume", "RESUME");
-            pause.buttonRestart = Btn(main, "ButtonRestart", "RESTART");
-            Btn(main, "ButtonHome", "HOME");
-            pause.buttonSelectModes = Btn(main, "ButtonSelectModes", "MODES");
-            Btn(main, "ButtonBuyMagicHat", "BUY 3 MAGIC HATS");
-            Btn(main, "ButtonShop", "SHOP");
+            Btn(main, "ButtonResume", "RESUME", pause.HidePanelMain);
+            pause.buttonRestart = Btn(main, "ButtonRestart", "RESTART", pause.RestartGame);
+            Btn(main, "ButtonHome", "HOME", pause.BackToHome);
+            pause.buttonSelectModes = Btn(main, "ButtonSelectModes", "MODES", pause.ButtonShowSelectModes);
+            Btn(main, "ButtonBuyMagicHat", "BUY 3 MAGIC HATS", pause.ButtonBuyMagicHat);
+            Btn(main, "ButtonShop", "SHOP", pause.ButtonShowShopNow);
             return pause.gameObject;
         }
 
@@ -378,7 +383,7 @@ namespace Player
             popup.textContent2.gameObject.SetActive(false);
             popup.textPage = Txt(main, "TextPage", "1/2");
             popup.textNumHat = Txt(main, "TextNumHat", "x0");
-            Btn(main, "ButtonNext", "NEXT");
+            Btn(main, "ButtonNext", "NEXT", popup.ButtonNextPage);
             return popup.gameObject;
         }
 
@@ -387,10 +392,10 @@ namespace Player
         {
             CanvasBuyMagicHat popup = Popup<CanvasBuyMagicHat>("CanvasBuyMagicHat", out Transform main);
             Txt(main, "TextTitle", "MAGIC HATS");
-            Btn(main, "ButtonBuyMagicHat", "BUY 3 MAGIC HATS");
-            Btn(main, "ButtonNoAds", "NO ADS");
-            Btn(main, "ButtonQuestion", "?");
-            Btn(main, "ButtonBack", "BACK");
+            Btn(main, "ButtonBuyMagicHat", "BUY 3 MAGIC HATS", popup.ButtonBuyMagicHat);
+            Btn(main, "ButtonNoAds", "NO ADS", popup.ButtonNoAds);
+            Btn(main, "ButtonQuestion", "?", popup.ButtonQuestion);
+            Btn(main, "ButtonBack", "BACK", popup.ButtonBack);
             return popup.gameObject;
         }
 
@@ -399,7 +404,7 @@ namespace Player
             CanvasGameOverDailyMode popup = Popup<CanvasGameOverDailyMode>("CanvasGameOverDailyMode FW", out Transform main);
             Txt(main, "TextTitle", "DAILY CHALLENGE");
             popup.textMessage = Txt(main, "TextMessage", "NO MORE MOVES!");
-            Btn(main, "ButtonOK", "OK");
+            Btn(main, "ButtonOK", "OK", popup.ButtonOK);
             return popup.gameObject;
         }
 
@@ -408,7 +413,7 @@ namespace Player
             CanvasGameOverDailyModeIntro popup = Popup<CanvasGameOverDailyModeIntro>("CanvasGameOverDailyModeIntro FW", out Transform main);
             Txt(main, "TextTitle", "DAILY CHALLENGE");
             Txt(main, "TextRule", "Clear all the ice within 90 seconds to win magic hats.");
-            Btn(main, "ButtonOK", "PLAY");
+            Btn(main, "ButtonOK", "PLAY", popup.ButtonOK);
             return popup.gameObject;
         }
 
@@ -421,15 +426,15 @@ namespace Player
             popup.giftButtons = new Button[3];
             for (int i = 0; i < 3; i++)
             {
-                popup.giftButtons[i] = Btn(main, "ButtonGift" + i);
+                popup.giftButtons[i] = Build.Call(Btn(main, "ButtonGift" + i), popup, "ButtonClickReward", i);
             }
             popup.hatGift = Img(main, "HatGift").gameObject;
             popup.textNumHat = Txt(popup.hatGift.transform, "TextNumHat", "+0");
             popup.hatGiftHalos = new Image[] { Img(popup.hatGift.transform, "Halo0"), Img(popup.hatGift.transform, "Halo1") };
             popup.hatGift.SetActive(false);
-            popup.buttonOK = Btn(main, "ButtonOK", "CLAIM");
+            popup.buttonOK = Btn(main, "ButtonOK", "CLAIM", popup.ButtonOK);
             popup.buttonOK.gameObject.SetActive(false);
-            popup.buttonClaimX2 = Btn(main, "ButtonClaimX2", "CLAIM X2");
+            popup.buttonClaimX2 = Btn(main, "ButtonClaimX2", "CLAIM X2", popup.ButtonClaimX2);
             popup.buttonClaimX2.gameObject.SetActive(false);
             return popup.gameObject;
         }
@@ -462,7 +467,7 @@ namespace Player
                 "Fill lines to clear them.",
                 "Fill lines to clear them.",
             };
-            Btn(main, "ButtonOK", "OK");
+            Btn(main, "ButtonOK", "OK", popup.HidePanelMain);
             return popup.gameObject;
         }
     }

@@ -1,6 +1,7 @@
 // The square game scene built in code: camera, tile pool, board, tray, magic hat, score canvases and the controller.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using ProgressBar;
 using static Player.GamePrefabs;
@@ -93,12 +94,12 @@ namespace Player
             gc.text1000.SetActive(false);
             gc.textTapRotate = Txt(mainCanvas.transform, "TextTapRotate", "TAP A BLOCK TO ROTATE IT");
             gc.textTapRotate.gameObject.SetActive(false);
-            gc.canvasButtonDoubleCrossTutorial = Btn(mainCanvas.transform, "ButtonDoubleCrossTutorial", "?").gameObject;
+            gc.canvasButtonDoubleCrossTutorial = Btn(mainCanvas.transform, "ButtonDoubleCrossTutorial", "?", gc.ButtonTurorialDoubleCross).gameObject;
             gc.canvasButtonDoubleCrossTutorial.SetActive(false);
 
             // The buttons hidden while a popup is open: pause, hat, hat count, rotate buttons.
             gc.canvasItems = CanvasRoot("CanvasItems");
-            Items(gc.canvasItems.transform, out gc.textNumMagicHat, out gc.buttonRotates);
+            Items(gc.canvasItems.transform, gc.PauseGame, gc.ButtonMagicHat, out gc.textNumMagicHat, out gc.buttonRotates);
             blockList.buttonRotates = gc.buttonRotates;
             // The toolbar toggle that takes the ads off for a while after videos.
             Button adsOff = Btn(gc.canvasItems.transform, "ButtonTurnOffAds");
@@ -137,10 +138,10 @@ namespace Player
         }
 
         /// <summary>Pause and hat buttons, the hat count (tagged TextNumHat for the shop), three hidden rotate buttons.</summary>
-        public static void Items(Transform parent, out Text numHat, out Button[] rotates)
+        public static void Items(Transform parent, UnityAction pause, UnityAction magicHat, out Text numHat, out Button[] rotates)
         {
-            Btn(parent, "ButtonPause", "II");
-            Button hat = Btn(parent, "ButtonMagicHat");
+            Btn(parent, "ButtonPause", "II", pause);
+            Button hat = Btn(parent, "ButtonMagicHat", null, magicHat);
             numHat = Txt(hat.transform, "TextNumMagicHat", "0");
             numHat.gameObject.tag = "TextNumHat";
             numHat.gameObject.AddComponent<TextMagicHat>();

@@ -62,7 +62,7 @@ namespace Player
 
             // Not serialised in the scene file, but the pause and game-over popups hide it: set as its canvas.
             gc.canvasItems = CanvasRoot("CanvasItems");
-            GameScene.Items(gc.canvasItems.transform, out gc.textNumMagicHat, out gc.buttonRotates);
+            GameScene.Items(gc.canvasItems.transform, gc.PauseGame, gc.ButtonMagicHat, out gc.textNumMagicHat, out gc.buttonRotates);
             blockList.buttonRotates = gc.buttonRotates;
         }
     }

@@ -1,6 +1,6 @@
 // The main menu scene and the menu's prefabs (mode pickers, settings, skins, shop, rewards, messages).
-using System;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Player
@@ -38,7 +38,7 @@ namespace Player
             Transform panel = Build.Ui("PanelMain", canvas.transform).transform;
             menu.panelMain = panel.gameObject;
 
-            Build.Button(panel, "ButtonPlay", () => menu.ButtonPlay(false));
+            Build.Call(Build.Button(panel, "ButtonPlay"), menu, "ButtonPlay", false);
             Build.Button(panel, "ButtonPlayHex", menu.ButtonPlayHex);
             Build.Button(panel, "ButtonPlayDoubleCross", menu.ButtonPlayDoubleCross);
             Build.Button(panel, "ButtonSettings", menu.ButtonMoreSettings).transform.localPosition = new Vector3(0, -3, 0);
@@ -109,13 +109,12 @@ namespace Player
             canvas.isHex = isHex;
             Transform panel = canvas.panelMain.transform;
             string[] names = { "Classic", "Rotate", "Hard", "Bomb" };
-            Action[] handlers = { canvas.ButtonClassic, canvas.ButtonRotateMode, canvas.ButtonHardMode, canvas.ButtonBombMode };
+            UnityAction[] handlers = { canvas.ButtonClassic, canvas.ButtonRotateMode, canvas.ButtonHardMode, canvas.ButtonBombMode };
             canvas.buttons = new ButtonSelectMode[names.Length];
             canvas.modeButtons = new Button[names.Length];
             for (int i = 0; i < names.Length; i++)
             {
-                Action handler = handlers[i];
-                Button button = Build.Button(panel, "ButtonMode" + names[i], () => handler());
+                Button button = Build.Button(panel, "ButtonMode" + names[i], handlers[i]);
                 button.transform.localPosition = new Vector3(0, 3 - 2 * i, 0);
                 ButtonSelectMode mode = button.gameObject.AddComponent<ButtonSelectMode>();
                 mode.imageHoverBorder = Build.Ui("HoverBorder", button.transform).AddComponent<Image>();
@@ -154,8 +153,8 @@ namespace Player
             Build.Art(vibrate);
             vibration.onClick.AddListener(vibrate.OnClick);
             Build.Button(panel, "ButtonRemoveAds", popup.ButtonRemoveAds);
-            toggles.buttonFb = Build.Button(panel, "ButtonFb", () => toggles.ShareFacebook(VersionConfig.SHARE_SOCIAL_HASHTAG));
-            toggles.buttonTwitter = Build.Button(panel, "ButtonTwitter", () => toggles.ShareTwitter(VersionConfig.SHARE_SOCIAL_HASHTAG));
+            toggles.buttonFb = Build.Call(Build.Button(panel, "ButtonFb"), toggles, "ShareFacebook", VersionConfig.SHARE_SOCIAL_HASHTAG);
+            toggles.buttonTwitter = Build.Call(Build.Button(panel, "ButtonTwitter"), toggles, "ShareTwitter", VersionConfig.SHARE_SOCIAL_HASHTAG);
             Build.Label(Build.Ui("Hat", toggles.buttonFb.transform).transform, "Text");
             Build.Label(Build.Ui("Hat", toggles.buttonTwitter.transform).transform, "Text");
             Function<ButtonRate>(panel, "ButtonRate");
@@ -173,8 +172,7 @@ namespace Player
             skin.buttons = new Button[4];
             for (int i = 0; i < skin.buttons.Length; i++)
             {
-                int index = i;
-                Button button = Build.Button(skin.mainPanel.transform, "ButtonSkin" + i, () => skin.ButtonSelect(index));
+                Button button = Build.Call(Build.Button(skin.mainPanel.transform, "ButtonSkin" + i), skin, "ButtonSelect", i);
                 Build.Ui("Colour", button.transform).AddComponent<Image>();
                 skin.buttons[i] = button;
             }

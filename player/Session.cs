@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -170,7 +171,7 @@ namespace Player
                 output.WriteLine("dialog: " + dialog.Title + ": " + dialog.Message + " [" + string.Join("] [", dialog.Buttons) + "]");
             }
             output.WriteLine("texts:");
-            foreach (GameObject go in all)
+            foreach (GameObject go in all.Where(OnScreen))
             {
                 Text text = go.GetComponent<Text>();
                 if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
@@ -178,8 +179,14 @@ namespace Player
                     output.WriteLine("  " + go.name + ": " + text.text.Replace("\n", " / "));
                 }
             }
-            List<string> buttons = all.Select(g => g.GetComponent<Button>()).Where(b => b != null && b.interactable).Select(b => b.name).ToList();
-            output.WriteLine("buttons: " + (buttons.Count == 0 ? "(none)" : string.Join(", ", buttons)));
+            List<Button> buttons = ShownButtons().Where(b => b.interactable).ToList();
+            output.WriteLine("buttons:" + (buttons.Count == 0 ? " (none)" : ""));
+            foreach (Button button in buttons)
+            {
+                string handler = Handlers(button).FirstOrDefault();
+                output.WriteLine("  " + button.name + ": " + (handler == null ? "(does nothing)" : "click " + handler));
+            }
+            ShowState(all.Where(OnScreen).ToList());
             if (GameController.instance != null && GameController.instance.boardMono != null && GameController.instance.boardMono.matrixFill != null)
             {
                 ShowSquare(GameController.instance);
@@ -194,6 +201,45 @@ namespace Player
                 output.WriteLine("tutorial board (row from the top, column from the left):");
                 GameObject[,] m = step.board.matrixFill;
                 WriteGrid(m.GetLength(1), m.GetLength(0), (c, r) => m[r, c] != null ? '#' : '.');
+                output.WriteLine("tutorial blocks:");
+                TutorialBlock[] blocks = step.GetComponentsInChildren<TutorialBlock>();
+                for (int slot = 1; slot <= blocks.Length; slot++)
+                {
+                    GameObject[,] b = blocks[slot - 1].matrix;
+                    bool placed = b == null || blocks[slot - 1].transform.childCount == 0;
+                    WriteShape(slot, placed ? 0 : b.GetLength(1), placed ? 0 : b.GetLength(0), (c, r) => b[r, c] != null, "");
+                }
+            }
+        }
+
+        /// <summary>The state that icons and bars show: the settings toggles, the medal bar, the game-over picture.</summary>
+        private void ShowState(List<GameObject> shown)
+        {
+            foreach (GameObject go in shown)
+            {
+                SoundMusicToogle toggles = go.GetComponent<SoundMusicToogle>();
+                if (toggles != null)
+                {
+                    output.WriteLine("sound: " + (toggles.imgButtonToogleSound.sprite == toggles.spriteSoundOff ? "off" : "on"));
+                    output.WriteLine("music: " + (toggles.imgButtonToogleMusic.sprite == toggles.spriteMusicOff ? "off" : "on"));
+                }
+                ButtonToggle toggle = go.GetComponent<ButtonToggle>();
+                if (toggle != null)
+                {
+                    output.WriteLine(go.name.Replace("Button", "").ToLowerInvariant() + ": " + (go.GetComponent<Button>().image.sprite == toggle.spriteOff ? "off" : "on"));
+                }
+                CanvasMainGame bar = go.GetComponent<CanvasMainGame>();
+                if (bar != null && bar.progressBar != null && bar.progressBar.gameObject.activeInHierarchy)
+                {
+                    Image next = bar.medalNext.gameObject.activeInHierarchy ? bar.medalNext : bar.medalHighest.gameObject.activeInHierarchy ? bar.medalHighest : null;
+                    output.WriteLine(string.Format(CultureInfo.InvariantCulture, "medal bar: {0:0}% (medal {1}, next {2})",
+                        bar.progressBar.Value, bar.medalCurrent.sprite.name, next != null ? next.sprite.name : "none"));
+                }
+                CanvasGameOver over = go.GetComponent<CanvasGameOver>();
+                if (over != null && over.mainImage != null && over.mainImage.gameObject.activeInHierarchy && over.mainImage.sprite == over.spriteBombExploded)
+                {
+                    output.WriteLine("picture: " + over.mainImage.sprite.name);
+                }
             }
         }
 
@@ -218,29 +264,16 @@ namespace Player
         private void ShowSquare(GameController gc)
         {
             GameObject[,] m = gc.boardMono.matrixFill;
-            output.WriteLine("board " + m.GetLength(0) + "x" + m.GetLength(1) + " (COL from the left, ROW from the top; # filled, . empty, * ice, digit bomb):");
-            WriteGrid(m.GetLength(0), m.GetLength(1), (c, r) => SquareCell(m[c, r]));
+            output.WriteLine("board " + m.GetLength(0) + "x" + m.GetLength(1) + " (COL from the left, ROW from the top; # filled, . empty, * ice, digit bomb, o hint):");
+            HashSet<GameObject> hinted = HintCells(gc.boardMono.transform, gc.boardMono.spriteHint, gc.boardMono.matrix.Cast<GameObject>());
+            WriteGrid(m.GetLength(0), m.GetLength(1), (c, r) => m[c, r] == null && hinted.Contains(gc.boardMono.matrix[c, r]) ? 'o' : SquareCell(m[c, r]));
             output.WriteLine("tray:");
             List<GameObject> blocks = Tray(gc.blockListMono != null ? gc.blockListMono.listBlocks : null);
             for (int slot = 1; slot <= 3; slot++)
             {
                 Block block = blocks[slot - 1] != null ? blocks[slot - 1].GetComponent<Block>() : null;
-                if (block == null || block.matrix == null)
-                {
-                    output.WriteLine("  " + slot + ": (empty)");
-                    continue;
-                }
-                output.WriteLine("  " + slot + ":" + (block.canFillStatus ? "" : " (cannot fit)"));
-                GameObject[,] b = block.matrix;
-                for (int r = 0; r < b.GetLength(1); r++)
-                {
-                    StringBuilder line = new StringBuilder("     ");
-                    for (int c = 0; c < b.GetLength(0); c++)
-                    {
-                        line.Append(b[c, r] != null ? '#' : '.');
-                    }
-                    output.WriteLine(line.ToString());
-                }
+                GameObject[,] b = block != null ? block.matrix : null;
+                WriteShape(slot, b == null ? 0 : b.GetLength(0), b == null ? 0 : b.GetLength(1), (c, r) => b[c, r] != null, block == null || block.canFillStatus ? "" : " (cannot fit)");
             }
             output.WriteLine("magic hats: " + GameData.GetSharedGamedata().numMagicHat);
         }
@@ -253,8 +286,9 @@ namespace Player
                 return;
             }
             int n = (board.hexMatrixFill.GetLength(0) - 1) / 2;
-            output.WriteLine("board hex radius " + n + " (rows by R, cells by Q from the left; # filled, . empty, digit bomb):");
-            for (int r = -n; r <= n; r++)
+            output.WriteLine("board hex radius " + n + " (rows by R, +" + n + " at the top; cells by Q from the left; # filled, . empty, digit bomb, o hint):");
+            HashSet<GameObject> hinted = HintCells(board.transform, board.spriteHint, board.hexMatrix.Cast<GameObject>());
+            for (int r = n; r >= -n; r--)
             {
                 int q1 = Mathf.Max(-n, -r - n);
                 int q2 = Mathf.Min(n, -r + n);
@@ -263,7 +297,7 @@ namespace Player
                 for (int q = q1; q <= q2; q++)
                 {
                     GameObject tile = Utilities.GetHexMatrixValue(board.hexMatrixFill, n, new Hex(q, r, -q - r));
-                    char ch = '.';
+                    char ch = hinted.Contains(Utilities.GetHexMatrixValue(board.hexMatrix, n, new Hex(q, r, -q - r))) ? 'o' : '.';
                     if (tile != null)
                     {
                         TileHex t = tile.GetComponent<TileHex>();
@@ -287,6 +321,36 @@ namespace Player
                 output.WriteLine("  " + slot + ": " + string.Join(" ", block.blockInfo.points.Select(p => p.q + "," + p.r)) + (block.canFillStatus ? "" : " (cannot fit)"));
             }
             output.WriteLine("magic hats: " + GameData.GetSharedGamedata().numMagicHat);
+        }
+
+        /// <summary>A block in its slot, row by row, or "(empty)" when it has no cells.</summary>
+        private void WriteShape(int slot, int cols, int rows, Func<int, int, bool> filled, string note)
+        {
+            output.WriteLine("  " + slot + ":" + (cols == 0 ? " (empty)" : note));
+            for (int r = 0; r < rows; r++)
+            {
+                StringBuilder line = new StringBuilder("     ");
+                for (int c = 0; c < cols; c++)
+                {
+                    line.Append(filled(c, r) ? '#' : '.');
+                }
+                output.WriteLine(line.ToString());
+            }
+        }
+
+        /// <summary>The board's cells that the idle hint marks: under the copies that RunHint lays on the board with the hint sprite.</summary>
+        private static HashSet<GameObject> HintCells(Transform board, Sprite hint, IEnumerable<GameObject> cells)
+        {
+            List<Vector3> marks = new List<Vector3>();
+            foreach (Transform child in board)
+            {
+                SpriteRenderer sr = child.GetComponent<SpriteRenderer>();
+                if (child.gameObject.activeInHierarchy && sr != null && sr.sprite == hint)
+                {
+                    marks.Add(child.position);
+                }
+            }
+            return new HashSet<GameObject>(cells.Where(cell => cell != null && marks.Any(p => (p - cell.transform.position).magnitude < 0.01f)));
         }
 
         private void WriteGrid(int cols, int rows, Func<int, int, char> cell)
@@ -495,61 +559,97 @@ namespace Player
 
         // ---- click ----
 
+        /// <summary>Presses the shown button whose onClick calls the handler (with the argument), as a finger would.</summary>
         private void Click(string what, string arg)
         {
-            int dot = what.LastIndexOf('.');
-            if (dot <= 0)
+            if (what.LastIndexOf('.') <= 0)
             {
                 throw new ArgumentException("click Component.Method [ARG]");
             }
-            string typeName = what.Substring(0, dot);
-            string methodName = what.Substring(dot + 1);
-            Type type = typeof(GameController).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
-            if (type == null || !typeof(Component).IsAssignableFrom(type))
+            string command = arg == null ? what : what + " " + arg;
+            List<Button> matching = ShownButtons().Where(b => Handlers(b).Any(h => string.Equals(h, command, StringComparison.OrdinalIgnoreCase))).ToList();
+            Button button = matching.LastOrDefault(b => b.interactable);
+            if (button == null)
             {
-                throw new ArgumentException("no component type " + typeName);
+                throw new InvalidOperationException(matching.Count > 0 ? matching.Last().name + " is not interactable" : "no button on the screen calls " + command);
             }
-            Component target = EngineHost.AllObjects.Where(g => g != null && g.activeInHierarchy)
-                .SelectMany(g => g.GetComponents<Component>()).LastOrDefault(c => type.IsInstanceOfType(c));
-            int argc = arg == null ? 0 : 1;
-            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= argc && m.GetParameters().Length >= argc);
-            if (method == null)
-            {
-                throw new ArgumentException("no public method " + typeName + "." + methodName + " taking " + argc + " argument(s)");
-            }
-            if (!method.IsStatic && target == null)
-            {
-                throw new InvalidOperationException("no active object with " + typeName);
-            }
-            if (target != null && target.GetComponent<Button>() != null && !target.GetComponent<Button>().interactable)
-            {
-                throw new InvalidOperationException(target.name + " is not interactable");
-            }
-            ParameterInfo[] ps = method.GetParameters();
-            object[] values = new object[ps.Length];
-            for (int i = 0; i < ps.Length; i++)
-            {
-                values[i] = i < argc ? Convert(arg, ps[i].ParameterType) : ps[i].DefaultValue;
-            }
-            method.Invoke(method.IsStatic ? null : target, values);
+            button.OnPointerClick(new PointerEventData());
         }
 
-        private static object Convert(string text, Type type)
+        private static readonly FieldInfo listenersField = typeof(UnityEngine.Events.UnityEvent).GetField("listeners", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo productIdField = typeof(ButtonShop).GetField("productID", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>The active buttons inside the camera's view, in the order they were made (later ones on top).</summary>
+        private static List<Button> ShownButtons()
         {
-            if (type == typeof(string))
+            return EngineHost.AllObjects.Where(g => g != null && g.activeInHierarchy && OnScreen(g))
+                .Select(g => g.GetComponent<Button>()).Where(b => b != null && b.IsActive()).ToList();
+        }
+
+        /// <summary>What the button's onClick listeners call, as "Component.Method [ARG]"; listeners that call nothing nameable are left out.</summary>
+        private static IEnumerable<string> Handlers(Button button)
+        {
+            foreach (UnityEngine.Events.UnityAction call in (List<UnityEngine.Events.UnityAction>)listenersField.GetValue(button.onClick))
             {
-                return text;
+                if (call.Target is PersistentCall persistent)
+                {
+                    object a = persistent.argument;
+                    yield return persistent.target.GetType().Name + "." + persistent.method + " "
+                        + (a is bool b ? (b ? "true" : "false") : System.Convert.ToString(a, CultureInfo.InvariantCulture));
+                }
+                else if (call.Target is ButtonShop shop)
+                {
+                    // ButtonShop adds its own listener in Awake: it buys the product that LoadData gave it.
+                    yield return ("Purchaser.BuyProductID " + productIdField.GetValue(shop)).Trim();
+                }
+                else if (call.Target is Component component && call.Method.IsPublic)
+                {
+                    yield return component.GetType().Name + "." + call.Method.Name;
+                }
             }
-            if (type.IsEnum)
+        }
+
+        /// <summary>
+        /// Whether the object stands inside the camera's view. UI under a canvas without a camera is laid out in screen
+        /// pixels, the rest in world units. The game-over popups rest their main panel on the screen's centre in pixels
+        /// (CanvasGameOver.Start) but slide the panels inside it along x to points in world units
+        /// (CanvasGameOverContinue), so each axis of a point inside a popup's main panel is read both from the world's
+        /// origin and from where the popup rests the panel.
+        /// </summary>
+        private static bool OnScreen(GameObject go)
+        {
+            Camera camera = Camera.main;
+            if (camera == null)
             {
-                return Enum.Parse(type, text, true);
+                return true;
             }
-            if (type == typeof(bool))
+            Vector3 p = go.transform.position;
+            Transform root = go.transform;
+            Vector3 rest = Vector3.zero;
+            while (root.parent != null)
             {
-                return bool.Parse(text);
+                CanvasGame owner = root.parent.GetComponent<CanvasGame>();
+                if (owner != null && owner.panelMain == root.gameObject)
+                {
+                    rest = (Vector3)restField.GetValue(owner);
+                }
+                root = root.parent;
             }
-            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            Canvas canvas = root.GetComponent<Canvas>();
+            if (canvas != null && canvas.worldCamera == null && p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height)
+            {
+                return true;
+            }
+            Vector3 world = camera.WorldToScreenPoint(p);
+            Vector3 fromRest = camera.WorldToScreenPoint(p - rest + camera.transform.position);
+            return (Within(world.x, Screen.width) || Within(fromRest.x, Screen.width)) && (Within(world.y, Screen.height) || Within(fromRest.y, Screen.height));
+        }
+
+        private static readonly FieldInfo restField = typeof(CanvasGame).GetField("originalPos", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static bool Within(float value, float size)
+        {
+            return value >= -0.5f && value <= size + 0.5f;
         }
     }
 }

@@ -55,6 +55,8 @@ namespace Tests
             {
                 int hats = Hats;
                 FirebaseRemoteConfig.magicHatMinReward = FirebaseRemoteConfig.magicHatMaxReward = 2;
+                // The menu offers the video when it opens with one loaded: back from a game.
+                play.Run("click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode.ButtonClassic", "click GameController.PauseGame", "click CanvasPause.BackToHome");
                 Assert.Contains("[ads] rewarded video shown", play.Run("click CanvasMainMenu.ButtonWatchAds"));
                 play.Run("click CanvasAddMagicHat.ButtonOK");
                 Assert.Equal(hats + 2, Hats);
@@ -141,8 +143,7 @@ namespace Tests
         {
             using (Play play = Menu())
             {
-                string declined = play.Run("click ButtonRemoveAds.OnClick", "click CanvasMainMenu.ButtonShopSubscription",
-                    "click Purchaser.BuyProductID fillwooden.removead", "show");
+                string declined = play.Run("click ButtonRemoveAds.OnClick", "show");
                 Assert.Contains("[iap] declined fillwooden.removead", declined);
                 Assert.DoesNotContain("All ads removed!", declined);
                 Assert.True(GameData.GetSharedGamedata().isAdmobEnable);

@@ -86,7 +86,7 @@ namespace Tests
             {
                 StartDaily(play);
                 GameController.instance.NoMovesAndAskToContinue();
-                string lost = play.Run("click CanvasGameOverContinue.ButtonNo", "wait 2", "show");
+                string lost = play.Run("wait 2", "click CanvasGameOverContinue.ButtonNo", "wait 2", "show");
                 Assert.Contains("TextMessage: NO MORE MOVES!", lost);
                 Assert.Contains("scene: MainMenuScene", play.Run("click CanvasGameOverDailyMode.ButtonOK", "show"));
             }

@@ -9,7 +9,7 @@ namespace Tests
         static Play InGame(bool hex)
         {
             Play play = Play.AtMainMenu();
-            play.Run("click CanvasMainMenu.ButtonPlay " + (hex ? "true" : "false"), "click CanvasSelectMode.ButtonClassic");
+            play.Run(hex ? "click CanvasMainMenu.ButtonPlayHex" : "click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode.ButtonClassic");
             if (hex)
             {
                 play.Run("click CanvasTutorial.HidePanelMain");
@@ -120,7 +120,7 @@ namespace Tests
                 SetPoints(hex, 1500);
                 play.Run("drag 2 hat", "quit");
                 play.Start();
-                play.Run("click CanvasMainMenu.ButtonPlay " + (hex ? "true" : "false"), "click CanvasSelectMode.ButtonClassic");
+                play.Run(hex ? "click CanvasMainMenu.ButtonPlayHex" : "click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode.ButtonClassic");
                 Assert.Contains("TextPointsScored: 1500", play.Run("show"));
                 play.Run("drag 2 0 0", "wait 2");
                 Assert.Contains("TextPointsScored: 1501", play.Run("show"));

@@ -227,6 +227,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheBoardIsPrintedTopRowFirstWithTheIdleHintMarked()
+        {
+            // The top row r=4 (q -4..0) is free but for q=-4: the line block fits there only.
+            using (Play play = Resume("ButtonClassic", Saved(Cells(AllBut((q, r) => r == 4 && q > -4)), 0, "-1,0 0,0 1,0 2,0")))
+            {
+                string shown = play.Run("wait 2", "show");
+                Assert.Matches(@"board hex radius 4 [^\n]*\n +r +4 ", shown);
+                Assert.Equal("#oooo", Row(shown, 4));
+                Assert.Equal("######", Row(shown, 3));
+            }
+        }
+
+        [Fact]
         public void AFitWhoseCentreLiesOffTheBoardIsNoGameOver()
         {
             // Only the bottom row r=4 is free; the line block's cells all sit one row below its centre.

@@ -7,9 +7,8 @@ namespace Tests
     public class MenuTests
     {
         [Theory]
-        [InlineData("CanvasMainMenu.ButtonPlay1010WithSize 7", "CanvasSelectMode.ButtonHardMode", "scene: GameScene", "HARD MODE", "board 10x10")]
+        [InlineData("CanvasMainMenu.ButtonPlay false", "CanvasSelectMode.ButtonHardMode", "scene: GameScene", "HARD MODE", "board 10x10")]
         [InlineData("CanvasMainMenu.ButtonPlayDoubleCross", "", "scene: GameScene", "DOUBLE CROSS MODE", "board 7x7")]
-        [InlineData("CanvasMainMenu.ButtonPlayNow", "", "scene: GameScene", "CLASSIC MODE", "board 10x10")]
         public void PlayButtonsOpenTheModeInItsScene(string play, string mode, string scene, string modeName, string board)
         {
             using (Play p = Play.AtMainMenu())
@@ -47,8 +46,9 @@ namespace Tests
         {
             using (Play p = Play.AtMainMenu())
             {
-                Assert.Contains("CanvasMoreSettingsPopup", p.Run("click CanvasMainMenu.ButtonMoreSettings", "show"));
-                p.Run("click SoundMusicToogle.ToogleSound", "click SoundMusicToogle.ToogleMusic", "click ButtonVibration.OnClick",
+                Assert.Contains("sound: on\nmusic: on\nvibration: on", p.Run("click CanvasMainMenu.ButtonMoreSettings", "show"));
+                Assert.Contains("sound: off\nmusic: off\nvibration: off", p.Run("click SoundMusicToogle.ToogleSound", "click SoundMusicToogle.ToogleMusic", "click ButtonVibration.OnClick", "show"));
+                p.Run(
                     "click CanvasMainMenuPopUp.ButtonClose", "click CanvasMainMenu.ButtonSettings", "click CanvasSelectSkin.ButtonSelect 2",
                     "click CanvasSelectSkin.ButtonBack", "quit");
                 p.Start();
@@ -84,7 +84,7 @@ namespace Tests
             {
                 FirebaseRemoteConfig.ratePercent = 101;
                 PlayerPrefs.SetInt(GlobalServices.KEY_NUM_GAMES, 3);
-                Assert.DoesNotContain("rate it", p.Run("click CanvasMainMenu.ButtonPlayNow"));
+                Assert.DoesNotContain("rate it", p.Run("click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode.ButtonClassic"));
                 p.Run("click GameController.PauseGame", "click CanvasPause.BackToHome", "click CanvasMainMenu.ButtonPlayDoubleCross");
                 Assert.Equal(5, GlobalServices.GetNumGames());
                 Assert.NotNull(MobileNativePopups.Pending);
@@ -112,15 +112,15 @@ namespace Tests
             }
         }
 
-        [Theory]
-        [InlineData("CanvasMainMenu.ButtonShop", "CanvasShop FW(Clone)")]
-        [InlineData("CanvasMainMenu.ButtonShopSubscription", "CanvasShopSubscription(Clone)")]
-        public void ShopButtonsOpenTheShop(string button, string shop)
+        [Fact]
+        public void ShopButtonsOpenTheShopAndItsSubscriptionPage()
         {
             using (Play p = Play.AtMainMenu())
             {
-                Assert.Contains(shop, p.Run("click " + button, "show"));
-                Assert.DoesNotContain(shop, p.Run("click CanvasShop.HidePanelMain", "show"));
+                Assert.Contains("CanvasShop FW(Clone)", p.Run("click CanvasMainMenu.ButtonShop", "show"));
+                Assert.Contains("CanvasShopSubscription(Clone)", p.Run("click CanvasShop.ButtonSubcriptionDetails", "show"));
+                Assert.DoesNotContain("CanvasShopSubscription(Clone)", p.Run("click CanvasShopSubscription.HidePanelMain", "show"));
+                Assert.DoesNotContain("CanvasShop FW(Clone)", p.Run("click CanvasShop.HidePanelMain", "show"));
             }
         }
     }

@@ -15,7 +15,7 @@ namespace Tests
         static Play StartMode(string click, bool isHex = false)
         {
             Play play = Play.AtMainMenu();
-            play.Run("click CanvasMainMenu.ButtonPlay " + (isHex ? "true" : "false"), click, "click CanvasTutorial.HidePanelMain");
+            play.Run(isHex ? "click CanvasMainMenu.ButtonPlayHex" : "click CanvasMainMenu.ButtonPlay false", click, "click CanvasTutorial.HidePanelMain");
             return play;
         }
 
@@ -127,6 +127,7 @@ namespace Tests
                 CanvasGameOver over = CanvasGameOver.instance;
                 Assert.True(over.isBombExplode);
                 Assert.Same(over.spriteBombExploded, over.mainImage.sprite);
+                Assert.Contains("picture: BombExploded", shown);
             }
         }
 

@@ -24,7 +24,7 @@ namespace Tests
                 full[i % 10, i / 10] = new TileData();
             }
             ProgressData.SaveGameProgress1010(new GameProgress1010 { matrix = full, pointsScored = score });
-            play.Run("click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode." + modeButton, "click CanvasGameOverContinue.ButtonNo");
+            play.Run("click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode." + modeButton, "wait 2", "click CanvasGameOverContinue.ButtonNo");
             return play;
         }
 
@@ -51,7 +51,7 @@ namespace Tests
             {
                 GameData.GetSharedGamedata().bestScored = 700;
                 Assert.Contains("[leaderboard] no scores", play.Run("click ButtonLeaderboard.OnClick"));
-                Assert.Contains(Classic + " 700", play.Run("click CanvasMainMenu.ButtonLeader"));
+                Assert.Contains(Classic + " 700", play.Run("click ButtonLeaderboard.OnClick"));
                 GameData.GetSharedGamedata().bestScored = 900;
                 Assert.Contains(Classic + " 700", play.Run("click ButtonLeaderboard.OnClick"));
                 play.Run("quit");
@@ -70,7 +70,7 @@ namespace Tests
             using (Play play = AtGameOver(button, mode, 1234))
             {
                 Assert.Contains("GAME OVER", play.Run("show"));
-                Assert.Contains(board + " 1234", play.Run("click CanvasGameOver.BackToHome", "click ButtonLeaderboard.OnClick"));
+                Assert.Contains(board + " 1234", play.Run("click CanvasGameOverContinue.BackToHome", "click ButtonLeaderboard.OnClick"));
             }
         }
 
@@ -90,8 +90,8 @@ namespace Tests
 
         [Theory]
         [InlineData(5, "click ButtonShareTwitter.OnClick")]
-        [InlineData(5, "click CanvasMainMenu.ButtonMoreSettings", "click SoundMusicToogle.ShareFacebook x")]
-        [InlineData(5, "click CanvasMainMenu.ButtonMoreSettings", "click SoundMusicToogle.ShareTwitter x")]
+        [InlineData(5, "click CanvasMainMenu.ButtonMoreSettings", "click SoundMusicToogle.ShareFacebook fillwoodenblock")]
+        [InlineData(5, "click CanvasMainMenu.ButtonMoreSettings", "click SoundMusicToogle.ShareTwitter fillwoodenblock")]
         [InlineData(6, "click ButtonShareFacebook.OnClick")]
         public void ShareShowsTheLinkAndPaysAHatOnReturnOncePerWaitTime(int hatsAfterThreeShares, params string[] share)
         {
@@ -150,6 +150,7 @@ namespace Tests
                 int points = GameController.instance.pointsScored;
                 Assert.Equal(points, bar.progressBar.Value, 3);
                 Assert.Equal(bar.listMedalEnable[0], bar.medalCurrent.sprite);
+                Assert.Contains("medal bar: " + points + "% (medal Enable0, next Disable1)", play.Run("show"));
                 GameController.instance.pointsScored = 100;
                 string shown = play.Run("drag 2 5 5", "wait 2", "show");
                 Assert.Contains("CanvasShowRanking(Clone)", shown);

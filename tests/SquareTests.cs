@@ -103,10 +103,42 @@ namespace Tests
             {
                 Func<int> hints = () => EngineHost.AllObjects.Count(g => g != null && g.activeInHierarchy
                     && g.GetComponent<Tile>() != null && g.GetComponent<Tile>().sp.sprite == Gc.boardMono.spriteHint);
-                play.Run("wait 2");
+                string shown = play.Run("wait 2", "show");
                 Assert.Equal(4, hints());
+                Assert.Equal(new[] { "o#########", "o#########", "o#########", "o#########", "##########" }, Regex.Matches(shown, @"^ +\d ([o#]+)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).Take(5));
                 play.Run("drag 1 0 0");
                 Assert.Equal(0, hints());
+            }
+        }
+
+        [Fact]
+        public void ClickPressesOnlyAButtonOnTheScreenThatCallsTheHandler()
+        {
+            using (Play play = Resume(0, (x, y) => (x + y) % 2 == 0, 0, Square, Square, Bar3))
+            {
+                Assert.Contains("ButtonVideo: click CanvasGameOverContinue.ButtonWatchVideo", play.Run("wait 2", "show"));
+                string refused = play.Run("click CanvasGameOverContinue.ButtonUseMagicHat", "click Purchaser.RemoveAds", "click GlobalServices.AddRewardedMagicHats 50", "show");
+                Assert.Equal(3, Regex.Matches(refused, "error: no button on the screen calls").Count);
+                Assert.Contains("WATCH A VIDEO", refused);
+                Assert.Equal(0, GameData.GetSharedGamedata().numMagicHat);
+                Assert.True(GameData.GetSharedGamedata().isAdmobEnable);
+            }
+        }
+
+        [Fact]
+        public void ShowLeavesOutThePanelsMovedOffTheScreen()
+        {
+            using (Play play = Resume((x, y) => (x + y) % 2 == 0, 0, Square, Square, Bar3))
+            {
+                string offer = play.Run("wait 2", "show");
+                Assert.Contains("TextContinue: CONTINUE?", offer);
+                Assert.DoesNotContain("TextFinalPoints", offer);
+                Assert.DoesNotContain("ButtonRestart", offer);
+                string over = play.Run("click CanvasGameOverContinue.ButtonNo", "show");
+                Assert.Contains("TextFinalPoints: 0", over);
+                Assert.Contains("ButtonRestart: click CanvasGameOverContinue.RestartGame", over);
+                Assert.DoesNotContain("CONTINUE?", over);
+                Assert.DoesNotContain("ButtonNo", over);
             }
         }
 

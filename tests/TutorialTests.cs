@@ -11,12 +11,14 @@ namespace Tests
             using (Play p = Play.AtMainMenu())
             {
                 PlayerPrefs.SetInt("ShowTutorial1False", 0);
-                Assert.Contains("Drag the block to fill the row.", p.Run("click CanvasMainMenu.ButtonShowTutorial", "show"));
+                string first = p.Run("click CanvasMainMenu.ButtonShowTutorial", "show");
+                Assert.Contains("Drag the block to fill the row.", first);
+                Assert.Contains("tutorial blocks:\n  1:\n     #####\n", first);
                 Assert.Equal(1, PlayerPrefs.GetInt("ShowTutorial1False"));
                 // A drop that misses the row leaves the step as it was.
                 string missed = p.Run("drag 1 0 0", "show");
                 Assert.Contains("Drag the block to fill the row.", missed);
-                Assert.DoesNotContain("#", missed.Substring(missed.IndexOf("tutorial board")));
+                Assert.DoesNotContain("#", missed.Substring(missed.IndexOf("tutorial board"), missed.IndexOf("tutorial blocks") - missed.IndexOf("tutorial board")));
                 Assert.Contains("Now fill the column.", p.Run("drag 1 0 2", "show"));
                 string end = p.Run("drag 1 2 0", "drag 2 2 3", "show");
                 Assert.Contains("scene: TutorialScene", end);
