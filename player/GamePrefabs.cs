@@ -273,12 +273,17 @@ namespace Player
             Button selectMode = Btn(over, "ButtonSelectMode", "MODES");
             popup.buttonShareFb = Share<ButtonShareFB>(over, "ButtonShareFB", true);
             popup.gameObject.AddComponent<Animator>().AddEvent("", 1f, "ShowPanel");
+            // Held down, it hides the panel so that the board behind it is seen.
+            Btn(main, "ButtonReview").gameObject.AddComponent<ButtonReview>();
             if (popup is CanvasGameOverContinue cont)
             {
                 cont.panelGameOver = over.gameObject;
                 cont.buttonSelectMode = selectMode;
                 cont.buttonHomeTop = Btn(over, "ButtonHomeTop", "HOME");
                 cont.buttonRate = Btn(over, "ButtonRate", "RATE US");
+                ButtonRate rate = cont.buttonRate.gameObject.AddComponent<ButtonRate>();
+                rate.firebaseEventKey = "gameover_ButtonRate";
+                cont.buttonRate.onClick.AddListener(rate.OnClick);
                 cont.buttonHomeTop.gameObject.SetActive(false);
                 cont.buttonRate.gameObject.SetActive(false);
                 Transform panel = UI("PanelContinue", main, 1000, 1200).transform;

@@ -66,6 +66,7 @@ namespace Player
             buttonGift.imageHaveGiftNoti = Build.Ui("ImageHaveGift", gift.transform).AddComponent<Image>();
             Build.Art(buttonGift);
             gift.onClick.AddListener(buttonGift.ReceiveGift);
+            gift.gameObject.AddComponent<GiftAnimation>();
 
             Button daily = Build.Button(panel, "ButtonDailyMode");
             menu.buttonDailyMode = daily;
@@ -131,6 +132,11 @@ namespace Player
                 canvas.modeButtons[i] = button;
             }
             canvas.buttonHard = canvas.modeButtons[2];
+            if (!isHex)
+            {
+                // Time mode is a square mode of its own, past the four cards that CanvasSelectMode slides in.
+                Build.Button(panel, "ButtonModeTime", canvas.ButtonTimeMode).transform.localPosition = new Vector3(0, -4.5f, 0);
+            }
             Build.Button(panel, "ButtonClose", canvas.HidePanelMain);
             return canvas.gameObject;
         }
@@ -233,6 +239,10 @@ namespace Player
             popup.buttonOK = Build.Button(panel, "ButtonOK", popup.ButtonOK);
             popup.buttonClaimX2.gameObject.SetActive(false);
             popup.buttonOK.gameObject.SetActive(false);
+            ChestTweens tweens = popup.gameObject.AddComponent<ChestTweens>();
+            tweens.chest = Build.Ui("Chest", panel).transform;
+            tweens.chestBack = Build.Ui("ChestBack", tweens.chest).AddComponent<Image>().transform;
+            tweens.chestFront = Build.Ui("ChestFront", tweens.chest).AddComponent<Image>().transform;
             // The chest clip's event shows the claim buttons once the chest has opened.
             Animator animator = popup.gameObject.AddComponent<Animator>();
             animator.AddEvent("", 1f, "ShowClaimButtons");

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -21,6 +22,8 @@ namespace Player
         private int exceptionsSeen;
         private int urlsSeen;
         private int logSeen;
+        /// <summary>The object that hold pressed down, until release lets it go.</summary>
+        private Component held;
 
         /// <summary>The stand-ins' log lines that the player prints: what a person would see or feel.</summary>
         private static readonly string[] Shown = { "[popup]", "[share]", "[leaderboard]", "[haptic]", "[ads]", "[iap]", "[android]" };
@@ -56,8 +59,13 @@ namespace Player
             PrintHostOutput();
         }
 
+        /// <summary>Application.Quit: as the engine does before it quits, every object gets OnApplicationQuit.</summary>
         private void OnQuitRequested()
         {
+            if (!Quit)
+            {
+                EngineHost.Quit();
+            }
             Quit = true;
         }
 
@@ -77,6 +85,8 @@ namespace Player
                     case "drag": Need(words, 3); Drag(SlotOf(words[1]), words.Skip(2).ToArray()); break;
                     case "tap": Need(words, 2); Tap(SlotOf(words[1])); break;
                     case "click": Need(words, 2); Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); Settle(); break;
+                    case "hold": Need(words, 2); Hold(words[1]); Settle(); break;
+                    case "release": Release(); Settle(); break;
                     case "wait": Need(words, 2); Settle(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "pause": EngineHost.SetPaused(true); Settle(); break;
                     case "resume": EngineHost.SetPaused(false); Settle(); break;
@@ -476,21 +486,57 @@ namespace Player
             if (GameControllerHex.instance != null)
             {
                 BoardHex board = GameControllerHex.instance.board.GetComponent<BoardHex>();
+                // A centre may lie off the board, out to the N + N/2 that the board searches, when the block's cells land on it.
                 int n = (board.hexMatrix.GetLength(0) - 1) / 2;
-                GameObject tile = Mathf.Abs(a) <= n && Mathf.Abs(b) <= n && Mathf.Abs(a + b) <= n
-                    ? Utilities.GetHexMatrixValue(board.hexMatrix, n, new Hex(a, b, -a - b)) : null;
-                if (tile == null)
+                int reach = n + n / 2;
+                if (Mathf.Abs(a) > reach || Mathf.Abs(b) > reach || Mathf.Abs(a + b) > reach)
                 {
-                    throw new ArgumentException("no cell q=" + a + " r=" + b + " on the board");
+                    throw new ArgumentException("no centre q=" + a + " r=" + b + " that the board can take");
                 }
                 BlockHex mono = block.GetComponent<BlockHex>();
                 anchor = () => mono.getCenter();
-                return tile.transform.position;
+                return board.transform.TransformPoint(Layout.HexToPixel(board.hexLayout, new Hex(a, b, -a - b)));
             }
             TutorialStepController step = ActiveTutorialStep();
             TutorialBlock tb = block.GetComponent<TutorialBlock>();
             anchor = () => tb.matrix[0, 0].transform.position;
             return step.board.GetPosition(b, a);
+        }
+
+        // ---- hold and release ----
+
+        /// <summary>Presses down on the shown object that holds the component (an EventTrigger such as ButtonReview) and keeps it held.</summary>
+        private void Hold(string typeName)
+        {
+            if (held != null)
+            {
+                throw new InvalidOperationException(held.name + " is held; release it first");
+            }
+            Type type = typeof(GameController).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
+            if (type == null || !typeof(Behaviour).IsAssignableFrom(type) || !typeof(IPointerDownHandler).IsAssignableFrom(type))
+            {
+                throw new ArgumentException("no component type " + typeName + " that takes a press");
+            }
+            Component target = EngineHost.AllObjects.Where(g => g != null && g.activeInHierarchy)
+                .SelectMany(g => g.GetComponents<Component>()).LastOrDefault(c => type.IsInstanceOfType(c) && ((Behaviour)c).enabled);
+            if (target == null)
+            {
+                throw new InvalidOperationException("no shown object with " + typeName);
+            }
+            ((IPointerDownHandler)target).OnPointerDown(new PointerEventData());
+            held = target;
+        }
+
+        /// <summary>Lets go of the held object.</summary>
+        private void Release()
+        {
+            if (held == null)
+            {
+                throw new InvalidOperationException("nothing is held");
+            }
+            IPointerUpHandler target = held as IPointerUpHandler;
+            held = null;
+            target?.OnPointerUp(new PointerEventData());
         }
 
         // ---- click ----

@@ -230,5 +230,15 @@ namespace Tests
                 Assert.Equal(adsOn, shown.Contains("[iap] purchase"));
             }
         }
+
+        [Fact]
+        public void AClaimedRewardPopupCloses()
+        {
+            using (Play play = Play.AtMainMenu())
+            {
+                play.Run("wait 4", "click ButtonGift.ReceiveGift", "click CanvasAddMagicHat.ButtonOK", "wait 1");
+                Assert.DoesNotContain("CanvasAddMagicHat", play.Run("show"));
+            }
+        }
     }
 }

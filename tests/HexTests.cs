@@ -241,5 +241,16 @@ namespace Tests
                 Assert.Equal(5, at.r);
             }
         }
+
+        [Fact]
+        public void ABlockIsDraggedToAFitWhoseCentreLiesOffTheBoard()
+        {
+            // Only the bottom row r=4 is free; the line block fits with its centre at q=-3 r=5.
+            using (Play play = Resume("ButtonClassic", Saved(Cells(AllBut((q, r) => r == 4)), 0, "-1,-1 0,-1 1,-1 2,-1")))
+            {
+                Assert.DoesNotContain("error", play.Run("drag 1 -3 5"));
+                Assert.NotEqual(0, GameControllerHex.instance.pointsScored);
+            }
+        }
     }
 }

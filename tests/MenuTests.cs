@@ -123,5 +123,42 @@ namespace Tests
                 Assert.DoesNotContain(shop, p.Run("click CanvasShop.HidePanelMain", "show"));
             }
         }
+
+        [Fact]
+        public void QuittingFromTheExitDialogSavesTheSettings()
+        {
+            using (Play p = Play.AtMainMenu())
+            {
+                p.Run("click CanvasMainMenu.ButtonMoreSettings", "click SoundMusicToogle.ToogleSound", "click CanvasMainMenuPopUp.ButtonClose", "back", "answer yes");
+                p.Start();
+                Assert.True(GameData.GetSharedGamedata().isSoundOff);
+            }
+        }
+
+        [Fact]
+        public void TheSquarePickerHasATimeModeButton()
+        {
+            using (Play p = Play.AtMainMenu())
+            {
+                Assert.Contains("ButtonModeTime", p.Run("click CanvasMainMenu.ButtonPlay false", "show"));
+                Assert.Contains("TextModeName: TIME MODE", p.Run("click CanvasSelectMode.ButtonTimeMode", "show"));
+            }
+        }
+
+        [Fact]
+        public void TheGiftBoxWobbles()
+        {
+            using (Play p = Play.AtMainMenu())
+            {
+                Transform gift = GameObject.Find("ButtonGift").transform;
+                float most = 0;
+                for (int i = 0; i < 60; i++)
+                {
+                    p.Run("wait 0.1");
+                    most = Mathf.Max(most, Mathf.Min(gift.eulerAngles.z, 360 - gift.eulerAngles.z));
+                }
+                Assert.InRange(most, 5f, 10.01f);
+            }
+        }
     }
 }

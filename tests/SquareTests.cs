@@ -305,5 +305,16 @@ namespace Tests
                 Assert.Null(read.progressBomb);
             }
         }
+
+        [Fact]
+        public void GameOverRateOpensTheStoreAndHoldingReviewShowsTheBoard()
+        {
+            using (Play play = Resume((x, y) => (x + y) % 2 == 0, 120, Square, Square, Bar3))
+            {
+                Assert.Contains("opened: market://details?id=", play.Run("wait 2", "click CanvasGameOverContinue.ButtonNo", "click ButtonRate.OnClick"));
+                Assert.DoesNotContain("TextFinalPoints", play.Run("hold ButtonReview", "show"));
+                Assert.Contains("TextFinalPoints: 120", play.Run("release", "show"));
+            }
+        }
     }
 }

@@ -15,5 +15,17 @@ namespace Tests
                 Assert.Contains("scene: MainMenuScene", play.Run("show"));
             }
         }
+
+        [Fact]
+        public void EachStartWritesItsLogToPlayerLog()
+        {
+            // Play.AtMainMenu starts twice; the file holds the second start's lines only.
+            using (Play play = Play.AtMainMenu())
+            {
+                string log = System.IO.File.ReadAllText(System.IO.Path.Combine(play.DataDir, "Player.log"));
+                Assert.Contains("[analytics] screen Home", log);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, @"\[gpg\] activated"));
+            }
+        }
     }
 }

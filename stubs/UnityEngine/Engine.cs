@@ -384,6 +384,7 @@ namespace UnityEngine
         {
             string line = kind + message;
             EngineHost.Log.Add(line);
+            EngineHost.WritePlayerLog(line);
             if (always || EngineHost.Verbose) Console.Error.WriteLine(line);
         }
         public static void Log(object message) { Write("", message, false); }

@@ -16,7 +16,8 @@ namespace UnityEngine
         public static float FrameTime = 1f / 60f;
 
         static string dataPath;
-        /// <summary>Folder behind Application.persistentDataPath and the PlayerPrefs file.</summary>
+        static TextWriter playerLog;
+        /// <summary>Folder behind Application.persistentDataPath, the PlayerPrefs file and Player.log; setting it (a start) writes Player.log anew.</summary>
         public static string DataPath
         {
             get
@@ -25,8 +26,18 @@ namespace UnityEngine
                 Directory.CreateDirectory(dataPath);
                 return dataPath;
             }
-            set { dataPath = value; PlayerPrefs.Forget(); }
+            set
+            {
+                dataPath = value;
+                PlayerPrefs.Forget();
+                playerLog?.Dispose();
+                var file = new FileStream(Path.Combine(DataPath, "Player.log"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
+                playerLog = TextWriter.Synchronized(new StreamWriter(file) { AutoFlush = true });
+            }
         }
+
+        /// <summary>A Debug line into Player.log, as the engine writes its player log.</summary>
+        internal static void WritePlayerLog(string line) { playerLog?.WriteLine(line); }
 
         /// <summary>Name of the scene loaded last.</summary>
         public static string CurrentScene { get; private set; }
@@ -228,6 +239,7 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); pending.Clear(); toDestroy.Clear(); delayedDestroy.Clear();
             invokes.Clear(); coroutines.Clear(); bodies.Clear(); scenes.Clear(); prefabBuilders.Clear(); prefabs.Clear();
             Log.Clear(); Exceptions.Clear(); OpenedUrls.Clear();
+            playerLog?.Dispose(); playerLog = null;
             FrameTick = null; QuitRequested = null;
             pendingScene = null; CurrentScene = null; FrameCount = 0; scopeDepth = 0; endPhase = false;
             nextTouches = new Touch[0]; nextKeys.Clear();
