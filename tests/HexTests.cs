@@ -242,7 +242,7 @@ namespace Tests
         [Fact]
         public void AFitWhoseCentreLiesOffTheBoardIsNoGameOver()
         {
-            // Only the bottom row r=4 is free; the line block's cells all sit one row below its centre.
+            // Only the top row r=4 is free; the line block's cells all sit one row below its centre.
             using (Play play = Resume("ButtonClassic", Saved(Cells(AllBut((q, r) => r == 4)), 0, "-1,-1 0,-1 1,-1 2,-1")))
             {
                 string shown = play.Run("wait 2", "show");
@@ -252,6 +252,17 @@ namespace Tests
                 int turns;
                 Assert.NotNull(Board.CheckGameOver(out at, out turns));
                 Assert.Equal(5, at.r);
+            }
+        }
+
+        [Fact]
+        public void ABlockIsDraggedToAFitWhoseCentreLiesOffTheBoard()
+        {
+            // Only the top row r=4 is free; the line block fits with its centre at q=-3 r=5.
+            using (Play play = Resume("ButtonClassic", Saved(Cells(AllBut((q, r) => r == 4)), 0, "-1,-1 0,-1 1,-1 2,-1")))
+            {
+                Assert.DoesNotContain("error", play.Run("drag 1 -3 5"));
+                Assert.NotEqual(0, GameControllerHex.instance.pointsScored);
             }
         }
     }
