@@ -48,6 +48,7 @@ public class CanvasMainGame: CanvasGame
 
     public static  string key_reopen_panel = "KEY_REOPEN_PANEL";
     GameObject hand;
+    bool isMedalEffectRunning;
 
     // Use this for initialization
     protected override void Awake()
@@ -120,6 +121,10 @@ public class CanvasMainGame: CanvasGame
 	/// </summary>
 	IEnumerator WaitForProgressBarPaused(float surplus)
 	{
+        // A move made during the effect passes the same stale mark; only the first run goes on.
+        if (isMedalEffectRunning)
+            yield break;
+        isMedalEffectRunning = true;
         AudioManager.PlaySound(AudioManager.Instance().newBonus);
         if (medalNext.gameObject.activeSelf)
         {
@@ -230,6 +235,7 @@ public class CanvasMainGame: CanvasGame
         // The highest medal goes back to its disabled sprite after the enabled one was shown for
         // the effect.
         medalHighest.sprite = listMedalDisable[GetHighestMedal()];
+        isMedalEffectRunning = false;
 
 		yield return null;
 	}

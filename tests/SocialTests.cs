@@ -159,6 +159,20 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void QuickMovesPastAMedalMarkLightTheMedalOnce()
+        {
+            using (Play play = Play.AtMainMenu())
+            {
+                play.Run("click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode.ButtonClassic");
+                GameController.instance.pointsScored = 100;
+                string shown = play.Run("drag 1 0 0", "drag 2 5 5", "wait 3", "show");
+                Assert.DoesNotContain("exception", shown);
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<CanvasShowRanking>());
+                Assert.Equal(CanvasMainGame.instance.listMedalEnable[1], CanvasMainGame.instance.medalCurrent.sprite);
+            }
+        }
+
         [Theory]
         [InlineData(100, 0, "You are in top 100%")]
         [InlineData(101, 1, "You are in top 50%")]
