@@ -202,6 +202,14 @@ public class CanvasGameOverContinue : CanvasGameOver
 	public void ButtonUseMagicHat()
     {
 		autoUseMagicHat = true;
+		if (GameData.GetSharedGamedata().isHex)
+		{
+			GameControllerHex.instance.didUseHat = true;
+		}
+		else
+		{
+			GameController.instance.didUseHat = true;
+		}
 
 		// Blocks repeat taps on the continue panel while hiding or while the ad plays.
 		DisablePanelContinue();
@@ -220,6 +228,14 @@ public class CanvasGameOverContinue : CanvasGameOver
 			if (onRewardVideoWatched)
 			{
 				autoUseMagicHat = true;
+				if (GameData.GetSharedGamedata().isHex)
+				{
+					GameControllerHex.instance.didWatchAd = true;
+				}
+				else
+				{
+					GameController.instance.didWatchAd = true;
+				}
 				// Delayed by half a second, presumably to let the ad close; Invoke finds methods
 				// by name, so renames break it silently.
 				Invoke("HidePanelMain", 0.5f);

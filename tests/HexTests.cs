@@ -184,6 +184,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AfterOneHatAndOneVideoContinueTheNextNoMoveEndsTheGame()
+        {
+            using (Play play = Resume("ButtonClassic", Saved(Cells(AllBut((q, r) => false)), 0, "0,0 1,0")))
+            {
+                Assert.Contains("WATCH A VIDEO", play.Run("wait 2", "click CanvasGameOverContinue.ButtonUseMagicHat", "wait 4", "show"));
+                string shown = play.Run("click CanvasGameOverContinue.ButtonWatchVideo", "wait 4", "show");
+                Assert.Contains("CanvasGameOverUseHat(Clone)", shown);
+                Assert.DoesNotContain("CONTINUE?", shown);
+            }
+        }
+
+        [Fact]
         public void TheUnfinishedGameIsSavedAndResumedPerMode()
         {
             using (Play play = Play.AtMainMenu())

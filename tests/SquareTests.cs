@@ -130,6 +130,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AfterOneHatAndOneVideoContinueTheNextNoMovesEndsTheGame()
+        {
+            using (Play play = Resume((x, y) => true, 0, Square, Square, Bar3))
+            {
+                Assert.Contains("WATCH A VIDEO", play.Run("wait 2", "click CanvasGameOverContinue.ButtonUseMagicHat", "wait 4", "show"));
+                string shown = play.Run("click CanvasGameOverContinue.ButtonWatchVideo", "wait 4", "show");
+                Assert.Contains("CanvasGameOverUseHat(Clone)", shown);
+                Assert.DoesNotContain("CONTINUE?", shown);
+            }
+        }
+
+        [Fact]
         public void GameOverShowsTheScoreKeepsTheBestPerModeAndItsButtonsWork()
         {
             using (Play play = Resume((x, y) => (x + y) % 2 == 0, 120, One, Square, Bar3))
