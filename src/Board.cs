@@ -230,6 +230,11 @@ public class Board : MonoBehaviour {
 			GameObject shape = stoneTile.transform.GetChild (0).gameObject;
 			int rndIndex = Random.Range (0, ThemeModeController.tileColors.Length);
 			Tile stoneComponent = stoneTile.GetComponent<Tile> ();
+			// A pooled ice tile may come from a clear in an earlier game: reset it and show again
+			// what the ice explosion hid.
+			stoneComponent.Reset ();
+			stoneComponent.sp.sprite = tileIcePrefab.GetComponent<SpriteRenderer> ().sprite;
+			shape.SetActive (true);
 			stoneComponent.shapeIndex = rndIndex;
 			ThemeModeController.SetTileDesign (shape, rndIndex);
 			stoneTile.name = "Tile Ice " + rndX + " - " + rndY;

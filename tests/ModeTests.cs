@@ -282,5 +282,47 @@ namespace Tests
                 Assert.Contains("CanvasGameOverUseHat", shown);
             }
         }
+
+        /// <summary>Clears the ice line by line: a tray block lands across a row or column with ice, whose other free cells are filled.</summary>
+        static void ClearTheIce(Play play)
+        {
+            Board board = Gc.boardMono;
+            while (board.matrixFill.Cast<GameObject>().Any(t => t?.tag == "TileIce"))
+            {
+                var move = (from GameObject b in Gc.blockListMono.listBlocks
+                            let m = b.GetComponent<Block>().renderMatrix
+                            from n in Enumerable.Range(0, 100)
+                            let x = n % 10
+                            let y = n / 10
+                            where board.CheckMatrixCanFillInBoardWithIndex(m, new Vector2(x, y))
+                            from c in Enumerable.Range(0, m.Length).Where(c => m[c % m.GetLength(0), c / m.GetLength(0)] > 0)
+                            from line in new[] { Enumerable.Range(0, 10).Select(i => (x: i, y: y + c / m.GetLength(0))), Enumerable.Range(0, 10).Select(i => (x: x + c % m.GetLength(0), y: i)) }
+                            where line.Any(p => board.matrixFill[p.x, p.y]?.tag == "TileIce")
+                            select new { b, m, x, y, line }).First();
+                foreach (var p in move.line)
+                {
+                    int i = p.x - move.x, j = p.y - move.y;
+                    if (!board.matrixFill[p.x, p.y] && !(i >= 0 && j >= 0 && i < move.m.GetLength(0) && j < move.m.GetLength(1) && move.m[i, j] > 0))
+                        Fill(board, p.x, p.y);
+                }
+                int slot = 1 + (int)(Camera.main.WorldToScreenPoint(move.b.GetComponent<Block>().posInBlockList).x * 3 / Screen.width);
+                play.Run($"drag {slot} {move.x} {move.y}");
+            }
+        }
+
+        [Fact]
+        public void ATimeGameAfterARestartIsWonByClearingItsIce()
+        {
+            using (Play play = StartMode("click CanvasSelectMode.ButtonTimeMode"))
+            {
+                play.Run("wait 3");
+                ClearTheIce(play);
+                Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
+                play.Run("wait 4", "click CanvasGameOverContinue.RestartGame", "wait 3");
+                Assert.All(GameObject.FindGameObjectsWithTag("TileIce"), t => Assert.True(t.GetComponent<SpriteRenderer>().sprite && t.transform.GetChild(0).gameObject.activeSelf));
+                ClearTheIce(play);
+                Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
+            }
+        }
     }
 }
