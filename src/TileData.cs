@@ -9,12 +9,13 @@ public class TileData
     public int shapeColorName;
     public int bombCount = 0;
     public int dotCount = 0;
+    public bool isIce;
 
     public TileData() { }
 
     public bool IsIce()
     {
-        return false;
+        return isIce;
     }
 
     public TileData(int colorName) {
@@ -28,6 +29,7 @@ public class TileData
         data.shapeColorName = tileScript.shapeIndex;
         data.bombCount = tileScript.bombCount;
         data.dotCount = tileScript.myNumDots;
+        data.isIce = tile.tag == "TileIce";
         return data;
     }
     public static TileData GetTileDataHex(GameObject tile)

@@ -283,6 +283,22 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void AResumedTimeGameKeepsItsIce()
+        {
+            using (Play play = StartMode("click CanvasSelectMode.ButtonTimeMode"))
+            {
+                play.Run("wait 3");
+                AnyMove(play);
+                play.Run("quit");
+                play.Start();
+                string shown = play.Run("click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode.ButtonTimeMode", "wait 3", "show");
+                Assert.Equal(17, string.Concat(BoardRows(shown)).Count(c => c == '*'));
+                Assert.DoesNotContain("CanvasGameOver", shown);
+                Assert.Equal(GameController.GameState.Playing, GameController.gameState);
+            }
+        }
+
         /// <summary>Clears the ice line by line: a tray block lands across a row or column with ice, whose other free cells are filled.</summary>
         static void ClearTheIce(Play play)
         {
