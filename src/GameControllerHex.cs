@@ -190,7 +190,7 @@ public class GameControllerHex : MonoBehaviour {
             UpdatePointsScoredText();
             CheckGameOVer();
 
-            FirebaseTracker.ContinueGame(false, gameMode);
+            FirebaseTracker.ContinueGame(true, gameMode);
         }
         else
         {
@@ -198,7 +198,7 @@ public class GameControllerHex : MonoBehaviour {
             blockListMono.RandomBlocks(null);
             GlobalServices.AddNumGames(1);
             FirebaseTracker.CountGamePlay();
-            FirebaseTracker.NewGame(false, gameMode);
+            FirebaseTracker.NewGame(true, gameMode);
         }
 
         // The key is made from the mode number and the isHex flag, so each mode and board type has

@@ -224,6 +224,23 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void HexPlayTimeIsCountedUnderTheHexKeyAndLeavesTheSquaresAlone()
+        {
+            using (Play play = Play.AtMainMenu())
+            {
+                play.Run("click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode.ButtonClassic", "wait 15",
+                    "click GameController.PauseGame", "click CanvasPause.BackToHome");
+                play.Run("click CanvasMainMenu.ButtonPlayHex", "click CanvasSelectMode.ButtonClassic", "click CanvasTutorial.HidePanelMain", "drag 1 0 0", "wait 5", "quit");
+                int hex = PlayerPrefs.GetInt("firebase_game_play_hex_classic");
+                Assert.NotEqual(0, hex);
+                play.Start();
+                play.Run("click CanvasMainMenu.ButtonPlayHex", "click CanvasSelectMode.ButtonClassic", "wait 10");
+                Assert.Equal(hex + 10, PlayerPrefs.GetInt("firebase_game_play_hex_classic"));
+                Assert.Equal(10, PlayerPrefs.GetInt("firebase_game_play_square_classic"));
+            }
+        }
+
         [Theory]
         [InlineData(4, 0, "0,0 1,0", false)]
         [InlineData(0, 4, "0,0 0,1", false)]
