@@ -184,6 +184,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AfterOneHatAndOneVideoContinueTheNextNoMoveEndsTheGame()
+        {
+            using (Play play = Resume("ButtonClassic", Saved(Cells(AllBut((q, r) => false)), 0, "0,0 1,0")))
+            {
+                Assert.Contains("WATCH A VIDEO", play.Run("wait 2", "click CanvasGameOverContinue.ButtonUseMagicHat", "wait 4", "show"));
+                string shown = play.Run("click CanvasGameOverContinue.ButtonWatchVideo", "wait 4", "show");
+                Assert.Contains("CanvasGameOverUseHat(Clone)", shown);
+                Assert.DoesNotContain("CONTINUE?", shown);
+            }
+        }
+
+        [Fact]
         public void TheUnfinishedGameIsSavedAndResumedPerMode()
         {
             using (Play play = Play.AtMainMenu())
@@ -209,6 +221,23 @@ namespace Tests
                 string bomb = play.Run("click CanvasMainMenu.ButtonPlayHex", "click CanvasSelectMode.ButtonBombMode", "show");
                 Assert.Contains("TextPointsScored: 0", bomb);
                 Assert.Equal(".........", Row(bomb, 0));
+            }
+        }
+
+        [Fact]
+        public void HexPlayTimeIsCountedUnderTheHexKeyAndLeavesTheSquaresAlone()
+        {
+            using (Play play = Play.AtMainMenu())
+            {
+                play.Run("click CanvasMainMenu.ButtonPlay false", "click CanvasSelectMode.ButtonClassic", "wait 15",
+                    "click GameController.PauseGame", "click CanvasPause.BackToHome");
+                play.Run("click CanvasMainMenu.ButtonPlayHex", "click CanvasSelectMode.ButtonClassic", "click CanvasTutorial.HidePanelMain", "drag 1 0 0", "wait 5", "quit");
+                int hex = PlayerPrefs.GetInt("firebase_game_play_hex_classic");
+                Assert.NotEqual(0, hex);
+                play.Start();
+                play.Run("click CanvasMainMenu.ButtonPlayHex", "click CanvasSelectMode.ButtonClassic", "wait 10");
+                Assert.Equal(hex + 10, PlayerPrefs.GetInt("firebase_game_play_hex_classic"));
+                Assert.Equal(10, PlayerPrefs.GetInt("firebase_game_play_square_classic"));
             }
         }
 
