@@ -300,30 +300,23 @@ namespace Tests
             }
         }
 
-        /// <summary>Clears the ice line by line: a tray block lands across a row or column with ice, whose other free cells are filled.</summary>
+        /// <summary>Clears the ice row by row: each row with ice is filled but for one free cell, where a one-cell block from the magic hat lands.</summary>
         static void ClearTheIce(Play play)
         {
             Board board = Gc.boardMono;
-            while (board.matrixFill.Cast<GameObject>().Any(t => t?.tag == "TileIce"))
+            GameData.GetSharedGamedata().numMagicHat = 10;
+            for (int y = 0; y < 10; y++)
             {
-                var move = (from GameObject b in Gc.blockListMono.listBlocks
-                            let m = b.GetComponent<Block>().renderMatrix
-                            from n in Enumerable.Range(0, 100)
-                            let x = n % 10
-                            let y = n / 10
-                            where board.CheckMatrixCanFillInBoardWithIndex(m, new Vector2(x, y))
-                            from c in Enumerable.Range(0, m.Length).Where(c => m[c % m.GetLength(0), c / m.GetLength(0)] > 0)
-                            from line in new[] { Enumerable.Range(0, 10).Select(i => (x: i, y: y + c / m.GetLength(0))), Enumerable.Range(0, 10).Select(i => (x: x + c % m.GetLength(0), y: i)) }
-                            where line.Any(p => board.matrixFill[p.x, p.y]?.tag == "TileIce")
-                            select new { b, m, x, y, line }).First();
-                foreach (var p in move.line)
+                if (!Enumerable.Range(0, 10).Any(x => board.matrixFill[x, y]?.tag == "TileIce"))
                 {
-                    int i = p.x - move.x, j = p.y - move.y;
-                    if (!board.matrixFill[p.x, p.y] && !(i >= 0 && j >= 0 && i < move.m.GetLength(0) && j < move.m.GetLength(1) && move.m[i, j] > 0))
-                        Fill(board, p.x, p.y);
+                    continue;
                 }
-                int slot = 1 + (int)(Camera.main.WorldToScreenPoint(move.b.GetComponent<Block>().posInBlockList).x * 3 / Screen.width);
-                play.Run($"drag {slot} {move.x} {move.y}");
+                int free = Enumerable.Range(0, 10).First(x => !board.matrixFill[x, y]);
+                for (int x = free + 1; x < 10; x++)
+                    if (!board.matrixFill[x, y]) Fill(board, x, y);
+                GameObject block = Gc.blockListMono.listBlocks.Cast<GameObject>().First();
+                int slot = 1 + (int)(Camera.main.WorldToScreenPoint(block.GetComponent<Block>().posInBlockList).x * 3 / Screen.width);
+                play.Run("drag " + slot + " hat", "drag " + slot + " " + free + " " + y);
             }
         }
 
