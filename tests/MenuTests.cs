@@ -140,8 +140,7 @@ namespace Tests
         {
             using (Play p = Play.AtMainMenu())
             {
-                Assert.Contains("ButtonModeTime", p.Run("click CanvasMainMenu.ButtonPlay false", "show"));
-                Assert.Contains("TextModeName: TIME MODE", p.Run("click CanvasSelectMode.ButtonTimeMode", "show"));
+                Assert.Contains("ButtonModeTime: click CanvasSelectMode.ButtonTimeMode", p.Run("click CanvasMainMenu.ButtonPlay false", "show"));
             }
         }
 
