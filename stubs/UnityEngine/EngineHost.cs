@@ -32,7 +32,7 @@ namespace UnityEngine
                 PlayerPrefs.Forget();
                 playerLog?.Dispose();
                 var file = new FileStream(Path.Combine(DataPath, "Player.log"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
-                playerLog = TextWriter.Synchronized(new StreamWriter(file) { AutoFlush = true });
+                playerLog = new StreamWriter(file) { AutoFlush = true };
             }
         }
 
