@@ -24,8 +24,7 @@ public class AnimBombMode : MonoBehaviour {
     }
 
     void UpdateBombCountdown() {
-        // The blank tick at -1 resets to 4, but 4 is only shown on the following tick after the
-        // decrement below makes it 3; so the loop shows 4 only once at start.
+        // The blank tick at -1 resets to 4, which the following tick shows.
         if (countdown < 0) {
 
             textBomb.text = "";
@@ -33,6 +32,7 @@ public class AnimBombMode : MonoBehaviour {
             if (countdown <= -1)
             {
                 countdown = 4;
+                return;
             }
         }
         

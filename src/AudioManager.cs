@@ -123,8 +123,8 @@ public class AudioManager : MonoBehaviour
 
 	public static void PlaySound(AudioClip clip)
 	{
-		// playingWow is raised by every clip started here, so wow is skipped while any of them is
-		// still playing. sharedInstance must already be set through Instance().
+		// playingWow is raised while a wow clip plays, so wow is skipped then. sharedInstance must
+		// already be set through Instance().
 		if (clip == sharedInstance.wow && playingWow)
 			return;
 		if (!GameData.GetSharedGamedata().isSoundOff && clip != null)
@@ -149,12 +149,12 @@ public class AudioManager : MonoBehaviour
 		ads.name = clip.name + "_AudioSource";
 		ads.clip = clip;
         ads.Play();
-		playingWow = true;
+		if (clip == wow) playingWow = true;
 		while (ads.isPlaying)
 		{
 			yield return new WaitForEndOfFrame();
 		}
-		playingWow = false;
+		if (clip == wow) playingWow = false;
 		Destroy(ads.gameObject);
 	}
 

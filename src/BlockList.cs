@@ -311,9 +311,14 @@ public class BlockList : MonoBehaviour {
 
     public void ShowRotateHintDelay(float delay)
     {
-        // Invoke calls the method with its default argument, so only blocks that can be filled are
-        // hinted.
-        this.Invoke("ShowRotateHint", delay);
+        // Invoke calls only methods without parameters, so the delayed hint goes through
+        // ShowRotateHintCanFill: only blocks that can be filled are hinted.
+        this.Invoke("ShowRotateHintCanFill", delay);
+    }
+
+    void ShowRotateHintCanFill()
+    {
+        ShowRotateHint();
     }
 
     public void ShowRotateHint(bool onlyCanFill = true){

@@ -308,7 +308,13 @@ public class BlockListHex : MonoBehaviour
 
     public void ShowRotateHintDelay(float delay)
     {
-        Invoke("ShowRotateHint", delay);
+        // Invoke calls only methods without parameters.
+        Invoke("ShowRotateHintCanFill", delay);
+    }
+
+    void ShowRotateHintCanFill()
+    {
+        ShowRotateHint();
     }
     /// <summary>
     /// Spins and fades the rotate button of each rotatable piece; with onlyCanFill, only pieces

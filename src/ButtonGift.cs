@@ -39,6 +39,7 @@ public class ButtonGift : MonoBehaviour
 		{
 			timeToPlayDailyAgain = DateTime.Now;
 			PlayerPrefs.SetString(keyTime, timeToPlayDailyAgain.ToBinary().ToString());
+			InvokeRepeating("UpdateDailyModeCountDown", 0f, 1f);
 		}
 		startTransition = button.transition;
 
@@ -46,8 +47,9 @@ public class ButtonGift : MonoBehaviour
 
     public void ReceiveGift()
     {
-	    // The watch-video icon is shown only during the countdown while an ad is loaded.
-	    if (imageWatchVideo.gameObject.activeSelf)
+	    // The countdown text is shown until the gift is available; during it a tap offers the
+	    // video (the button takes taps then only while an ad is loaded).
+	    if (textCountdown.gameObject.activeSelf)
 	    {
 		    imageWatchVideo.gameObject.SetActive(false);
 		    // The int Range max is exclusive, so +1 includes magicHatMaxReward.

@@ -24,6 +24,6 @@ public class ButtonShareFacebook : ButtonFunction
 
         // Sets the flag before ShareSocial runs.
         SoundMusicToogle.didShareSocial = true;
-        SoundMusicToogle.ShareSocial(true, null);
+        SoundMusicToogle.ShareSocial(true, VersionConfig.SHARE_SOCIAL_HASHTAG);
     }
 }

@@ -13,8 +13,9 @@ public class CanvasBuyMagicHat : CanvasGame
     /// </summary>
     public static CanvasBuyMagicHat instance;
 
-    void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         instance = this;
     }
 

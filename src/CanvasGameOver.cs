@@ -166,9 +166,10 @@ public class CanvasGameOver : CanvasGame{
 
         if (textFinalPoints != null)
         {
-            AudioManager.PlaySound(AudioManager.Instance().gameOver);
+            if (playGameOverSound)
+                AudioManager.PlaySound(AudioManager.Instance().gameOver);
             // The final score counts up from 0 over half a second; the sound plays only when that
-            // text exists.
+            // text exists and the popup has not turned it off.
             StartCoroutine(Utilities.CoroutineIncreasePoint(textFinalPoints, time, 0, finalPoints));
         }
 

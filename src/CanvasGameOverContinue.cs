@@ -244,6 +244,15 @@ public class CanvasGameOverContinue : CanvasGameOver
 			}
 			else
 			{
+				// No reward, no continue: the game ends as with ButtonNo.
+				if (GameData.GetSharedGamedata().isHex)
+				{
+					GameControllerHex.instance.GameOver(false, true, false);
+				}
+				else
+				{
+					GameController.instance.GameOver(false, true, false, false);
+				}
 				Invoke("ShowGameOverPanel", 0.5f);
 
 				FirebaseTracker.LogEventOldFirebase(firebaseString + "ad_failed");

@@ -100,10 +100,12 @@ public class CanvasMainMenu : CanvasGame
         messageDailyModeLocked.transform.position = offPos;
         messageDailyModeLocked.SetActive(true);
         messageDailyModeLocked.transform.DOMove(orgPos, 0.5f);
+        // Each message removes itself, not the newer one that the field may hold by then.
+        GameObject message = messageDailyModeLocked;
         messageDailyModeLocked.transform.DOMove(offPos, 0.5f).SetDelay(3).OnComplete(
             delegate ()
             {
-                messageDailyModeLocked.SetActive(false);
+                Destroy(message);
             }
         );
 
@@ -197,7 +199,7 @@ public class CanvasMainMenu : CanvasGame
 
         GameObject.Instantiate(temp);
 
-        FirebaseTracker.LogEventOldFirebase(VersionConfig.PREFIX + "home_click_more_settings"); FirebaseTracker.LogPressButton("home_settings");
+        FirebaseTracker.LogEventOldFirebase(VersionConfig.PREFIX + "home_click_more_settings"); FirebaseTracker.LogPressButton("home_more_settings");
     }
 
     public void ButtonRate()

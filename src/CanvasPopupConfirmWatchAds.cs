@@ -43,9 +43,8 @@ public class CanvasPopupConfirmWatchAds : CanvasPopupConfirm {
 			textMessage.text = string.Format("If you watch {0}, the ads will be removed in {1:D2} MINS",
 				watchVideo, FirebaseRemoteConfig.removeAdsTempTime);
 		} else {
-			// Integer division runs before the float conversion. For example, 90 minutes becomes
-			// 1, which prints "A HOUR".
-			float hours = FirebaseRemoteConfig.removeAdsTempTime / 60;
+			// 90 minutes prints "1.5 HOURS".
+			float hours = FirebaseRemoteConfig.removeAdsTempTime / 60f;
 			string textHour = "A HOUR";
 			if (hours > 1) {
 				textHour = hours + " HOURS";
@@ -114,9 +113,8 @@ public class CanvasPopupConfirmWatchAds : CanvasPopupConfirm {
 						completedOneVideo();
 					}
 
-					// Uses equality, not >=. A stored count already above a lowered target never
-					// resets.
-					if (currentNumVideos == numVideos) {
+					// A stored count already above a lowered target also completes it.
+					if (currentNumVideos >= numVideos) {
 						currentNumVideos = 0;
 						PlayerPrefs.SetInt(KEY_CURRENT_NUM_VIDESOS, currentNumVideos);
 						GoogleMobileAdsDemoScript.instance.DisableAds ();

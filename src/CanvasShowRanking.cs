@@ -43,7 +43,7 @@ public class CanvasShowRanking : CanvasGame
         }
         else
         {
-            scores = GameController.instance.GetBestScore();
+            scores = GameData.GetSharedGamedata().GetBestScore1010(GameController.gameMode);
         }
         if (scores <= int.Parse(lists[0][1]))
         {

@@ -25,7 +25,9 @@ public class FadeScene : MonoBehaviour
     //fade to black
     public void FadeOut(UnityAction action = null)
     {
-        // Fading to black starts from fully clear, so a fade already in progress jumps first.
+        // Fading to black starts from fully clear, so a fade already in progress is stopped and
+        // jumps first.
+        fadeImage.DOKill();
         fadeImage.color = new Color(0, 0, 0, 0);
         fadeImage.DOFade(1, defaultDuration).OnComplete(delegate ()
         {

@@ -530,8 +530,8 @@ public class FirebaseTracker : MonoBehaviour
         var parameters = new List<Parameter>();
         // param tier click ad, assume 50 
         string userClickAdTier = GetTrackingString(PARAM_USER_CLICK_AD, adClickedCount, tiersAdClicked);
-        // Each per-kind click count and the overall click count use tiersAdClicked;
-        // tiersAdClickedNormal is set up but not read here.
+        // Each per-kind click count and the overall click count use tiersAdClicked; the
+        // user_click_ad_N event uses tiersAdClickedNormal.
         if (userClickAdTier != null)
             parameters.Add(new Parameter(PARAM_USER_CLICK_AD, userClickAdTier));
         // bonus param (banner, interstitial, reward, same_event)
@@ -543,7 +543,7 @@ public class FirebaseTracker : MonoBehaviour
             LogEvent(EVENT_USER_CLICK_AD, parameters.ToArray());
 
         // EVENT user_click_ad_50
-        LogEvent(GetTrackingString(EVENT_USER_CLICK_AD_NORMAL, adClickedCount, tiersAdClicked));
+        LogEvent(GetTrackingString(EVENT_USER_CLICK_AD_NORMAL, adClickedCount, tiersAdClickedNormal));
     }
 
     public static void CountBannerClicked()

@@ -99,6 +99,8 @@ public class GPG_CloudSaveSystem
         catch(System.Exception e)
         {
             string err = e.Message;
+            // No callback will come to remove a loading screen, so none is shown.
+            return;
         }
 
         // The loading screen stays up until SavedGameLoaded destroys it after the read finishes.
@@ -154,6 +156,8 @@ public class GPG_CloudSaveSystem
         else
         {
             Utilities.Log("Error opening game: " + status);
+            // A failed load ends here, so its loading screen goes too.
+            Object.Destroy(canvasLoading);
             NotificationCenter.DefaultCenter.PostNotification(GlobalServices.shareInstance, GlobalServices.UpdateNotificationID);
         }
     }

@@ -107,6 +107,7 @@ public class GameController : MonoBehaviour
     private int bestScore;
     private float pointsAnimDuration;
     private int currentNumHatAdded = 0;
+    private int numHatToAdd;
 
     public GameObject gameObjectToDrag = null;
     private bool draggingMode = false;
@@ -1325,8 +1326,6 @@ public class GameController : MonoBehaviour
                     {
                         if (canFill)
                         {
-                            int[] rowsBlock;
-                            int[] colsBlock;
                             int[] rows = boardMono.CheckBlockFillAnyRows2(gameObjectToDrag, out rowsBlock);
                             int[] cols = boardMono.CheckBlockFillAnyColumns2(gameObjectToDrag, out colsBlock);
 
@@ -1921,6 +1920,7 @@ public class GameController : MonoBehaviour
         yield return new WaitForSeconds(1f);
         this.text1000.gameObject.transform.DOScale(0, 0.5f).OnComplete(() => {
             this.text1000.SetActive(false);
+            this.text1000.transform.localScale = Vector3.one;
         });
         AudioManager.PlaySound(AudioManager.Instance().collapseLevel3_2[0]);
 
@@ -1928,6 +1928,7 @@ public class GameController : MonoBehaviour
 
         panelNumHatAdd = Instantiate(prefab);
         panelNumHatAdd.transform.position = board.transform.position;
+        numHatToAdd = numHat;
     }
 
     public void DidRunAnimationAddMagicHat()
@@ -1937,7 +1938,7 @@ public class GameController : MonoBehaviour
         // The hat count rises only when the popup reaches the hat, and input is locked until then.
         panelNumHatAdd.transform.DOMove(magicHat.transform.position, 0.7f).OnComplete(() => {
             Destroy(panelNumHatAdd);
-            gameData.numMagicHat++;
+            gameData.numMagicHat += numHatToAdd;
             UpdateNumMagicHatText();
 
             if (particleMagicHatAdd != null && animationMagicHatHalo != null)

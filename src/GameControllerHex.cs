@@ -66,6 +66,7 @@ public class GameControllerHex : MonoBehaviour {
     private int bestScore;
     private float pointsAnimDuration;
     private int currentNumHatAdded;
+    private int numHatToAdd;
 
     //Get touch position then convert to World
     private Vector3 v3Target, touchWorldPos;
@@ -864,7 +865,9 @@ public class GameControllerHex : MonoBehaviour {
         textPointsAdd.text = "+" + points;
         textPointsAdd.gameObject.SetActive(true);
 
-        if (comboMessage != null && numCombo >= 2)
+        // The clear-board bonus comes after the drag has ended, so it takes the plain popup over
+        // the board.
+        if (comboMessage != null && numCombo >= 2 && points < 1000)
         {
             comboMessage.gameObject.SetActive(true);
 
@@ -882,9 +885,8 @@ public class GameControllerHex : MonoBehaviour {
 
             comboMessage.transform.localScale = Vector3.zero;
 
-            // gameObjectToDrag must still be set here; TouchEnded clears it only after the score
-            // is shown, and RunAnimationClearBoard reaches this after that, so a combo at that
-            // moment would have no block to read.
+            // gameObjectToDrag is still set here: TouchEnded clears it only after the score is
+            // shown.
             Vector3 messagePosInWorld = gameObjectToDrag.transform.position;
 
             // The message x is kept 1.5 world units inside each camera edge; with a view 10 units
@@ -1063,6 +1065,7 @@ public class GameControllerHex : MonoBehaviour {
         text1000.gameObject.transform.DOScale(0, 0.5f).OnComplete(() =>
         {
             text1000.SetActive(false);
+            text1000.transform.localScale = Vector3.one;
         });
         // The flag is set only after the banner, and stays set until the popup calls
         // DidRunAnimationAddMagicHat.
@@ -1072,6 +1075,7 @@ public class GameControllerHex : MonoBehaviour {
         popupObj = Resources.Load("Prefab/PopupMagicHatAdd") as GameObject;
         panelNumHatAdd = Instantiate(popupObj);
         panelNumHatAdd.transform.position = board.transform.position;
+        numHatToAdd = numHat;
     }
 
     public void DidRunAnimationAddMagicHat()
@@ -1080,8 +1084,8 @@ public class GameControllerHex : MonoBehaviour {
         panelNumHatAdd.transform.DOMove(magicHat.transform.position, 0.7f).OnComplete(() =>
         {
             Destroy(panelNumHatAdd);
-            // One hat is added per call even if numHat was larger.
-            gameData.numMagicHat += 1;
+            // Every hat owed by the score, numHat of RunAnimationAddMagicHat, is added at once.
+            gameData.numMagicHat += numHatToAdd;
             UpdateNumMagicHatText();
             if (particleMagicHatAdd != null && animationMagicHatHalo != null)
             {

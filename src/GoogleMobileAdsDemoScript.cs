@@ -262,13 +262,13 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 		{
 			AdSize adSize = Utilities.IsTablet() ? AdSize.SmartBanner : AdSize.Banner;
 			bannerView = new BannerView(adUnitId, adSize, AdPosition.Bottom);
-		}
 
-		// Register for ad events.
-		bannerView.OnAdLoaded += this.HandleAdLoaded;
-		bannerView.OnAdFailedToLoad += this.HandleAdFailedToLoad;
-		bannerView.OnAdClosed += this.HandleAdClosed;
-		bannerView.OnAdLeavingApplication += this.HandleAdLeftApplication;
+			// Register for ad events, once for the banner.
+			bannerView.OnAdLoaded += this.HandleAdLoaded;
+			bannerView.OnAdFailedToLoad += this.HandleAdFailedToLoad;
+			bannerView.OnAdClosed += this.HandleAdClosed;
+			bannerView.OnAdLeavingApplication += this.HandleAdLeftApplication;
+		}
 
 		// Load a banner ad.
 		bannerView.LoadAd(createAdRequest());
@@ -478,6 +478,8 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 		if (rewardBasedVideo.IsLoaded())
 		{
 			typeOfRewardAds = _typeOfReward;
+			// A quest video has no callback; one left by an earlier video must not run again.
+			onRewardVideoWatched = null;
 			rewardBasedVideo.Show();
 		}
 		else
@@ -542,7 +544,8 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 		Utilities.Log("HandleRewardBasedVideoClosed");
 		mainThreadDispatcher.Enqueue(() => 
 		{
-			onRewardVideoWatched(didReceiveReward);
+			if (onRewardVideoWatched != null)
+				onRewardVideoWatched(didReceiveReward);
 			isViewingRewardAd = false;
 		});
 

@@ -103,7 +103,7 @@ public class MoreGamesContainerFW : MoreGamesContainer
             {
                 panelMain.transform.localPosition = posShowMore;
             }
-            iconShowHide.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            iconShowHide.transform.localRotation = Quaternion.identity;
         }
     }
 

@@ -71,6 +71,7 @@ public class ScreenshotCapturer : MonoBehaviour
         blockList = gameController.blockListMono.listBlocks;
 
         int i = 0;
+        Vector3 originalScaleBlock = Vector3.one;
         foreach (GameObject blockObj in blockList)
         {
             if (blockObj)
@@ -81,6 +82,7 @@ public class ScreenshotCapturer : MonoBehaviour
                 block.UpdateCanFillStatus(true);
 
                 parentBlock.transform.position = posBlocks[i].transform.position;
+                originalScaleBlock = parentBlock.transform.localScale;
                 parentBlock.transform.localScale = Vector3.one * 0.35f;
             }
             i++;
@@ -108,6 +110,7 @@ public class ScreenshotCapturer : MonoBehaviour
             {
                 Block block = parentBlock.GetComponent<Block>();
                 parentBlock.transform.position = block.posInBlockList;
+                parentBlock.transform.localScale = originalScaleBlock;
             }
         }
 
@@ -133,6 +136,7 @@ public class ScreenshotCapturer : MonoBehaviour
         blockList = gameController.blockList.GetComponent<BlockListHex>().listBlocks;
 
         int i = 0;
+        Vector3 originalScaleBlock = Vector3.one;
         foreach (GameObject blockObj in blockList)
         {
             if (blockObj)
@@ -143,6 +147,7 @@ public class ScreenshotCapturer : MonoBehaviour
                 block.UpdateCanFillStatus(true);
 
                 parentBlock.transform.position = posBlocks[i].transform.position;
+                originalScaleBlock = parentBlock.transform.localScale;
                 parentBlock.transform.localScale = Vector3.one * 0.45f;
             }
             i++;
@@ -169,6 +174,7 @@ public class ScreenshotCapturer : MonoBehaviour
             {
                 BlockHex block = parentBlock.GetComponent<BlockHex>();
                 parentBlock.transform.position = block.posInBlockList;
+                parentBlock.transform.localScale = originalScaleBlock;
             }
         }
 
@@ -192,6 +198,7 @@ public class ScreenshotCapturer : MonoBehaviour
         Texture2D result = Texture2DGetRenderTexture(rt);
         string str = Path.Combine(Application.persistentDataPath, string.Format("{0}{1}", "screenshot", ".png"));
         SaveTextureAsPNG(result, str);
+        Destroy(result);
 
         return str;
     }

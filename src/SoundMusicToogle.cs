@@ -336,7 +336,7 @@ public class SoundMusicToogle : MonoBehaviour
             packageName = "com.twitter.android";
         }
 
-        string textEncode = "https://play.google.com/store/apps/details?id=" + Application.identifier + "&hashtags=" + VersionConfig.SHARE_SOCIAL_HASHTAG;
+        string textEncode = "https://play.google.com/store/apps/details?id=" + Application.identifier + "&hashtags=" + hashtag;
 
         bool isAppInstalled = Utilities.IsAppInstalled(packageName);
 

@@ -54,6 +54,8 @@ public class ThemeModeController : MonoBehaviour {
         }
 
 	    // Counts consecutive skins whose "_0" sprite exists, up to 10; a gap ends the count.
+	    nSkinSquare = 0;
+	    nSkinHex = 0;
 	    for (int i = 0; i < 10; i++) {
 	    	var path = folderName + i + "_0";
             if (Resources.Load<Sprite>(path) == null)

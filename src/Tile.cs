@@ -141,6 +141,8 @@ public class Tile : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		// Stops the endless hint fade of RunHintEffect.
+		this.sp.DOKill();
 		// Only bomb tiles registered as observers. The center may already be gone during teardown,
 		// hence the check.
 		if (this.isHaveBomb) {
@@ -214,7 +216,7 @@ public class Tile : MonoBehaviour
 	public void RunHintEffect() {
 		Color hexColor = new Color(1f, 1f, 1f, 0.7f);
 		this.sp.color = hexColor;
-		// Loops forever between 0.7 and 0.3 alpha; nothing here kills the tween.
+		// Loops forever between 0.7 and 0.3 alpha, until OnDestroy kills it.
 		this.sp.DOFade(0.3f, 1).SetLoops(-1, LoopType.Yoyo);
 	}
 

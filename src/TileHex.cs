@@ -119,13 +119,15 @@ public class TileHex : MonoBehaviour
     {
         Color runingColor = new Color(1f, 1f, 1f, 0.7f);
         sp.color = runingColor;
-        // Loops forever between 0.7 and 0.3 alpha; nothing here stops the tween.
+        // Loops forever between 0.7 and 0.3 alpha, until OnDestroy kills it.
         sp.DOFade(0.3f, 1f).SetLoops(-1, LoopType.Yoyo);
 
     }
     
     private void OnDestroy()
     {
+        // Stops the endless hint fade of RunHintEffect.
+        sp.DOKill();
         if (isHaveBomb) {
 
             // The notification center may already be gone during scene teardown.

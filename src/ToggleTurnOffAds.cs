@@ -113,10 +113,10 @@ public class ToggleTurnOffAds : ButtonFunction {
 				FirebaseTracker.LogEvent(VersionConfig.PREFIX + "toggle_temp_remove_yes");
 			} else {
 				UpdateOnOffStateUIOnly(false);
+				FirebaseTracker.LogEvent(VersionConfig.PREFIX + "toggle_temp_remove_no");
 			}
 		};
 
-		FirebaseTracker.LogEvent(VersionConfig.PREFIX + "toggle_temp_remove_no");
 		FirebaseTracker.LogPressButton("toggle_remove_ads");
 	}
 
@@ -137,6 +137,9 @@ public class ToggleTurnOffAds : ButtonFunction {
 
 	void OnDestroy ()
 	{
+		if (seqNoti != null) {
+			seqNoti.Kill();
+		}
 		GoogleMobileAdsDemoScript.instance.myUpdateRATempTimeDelegate -= UpdateTime;
 		GoogleMobileAdsDemoScript.instance.myStopUpdateRATempTimeDelegate -= StopUpdateTime;
 	}

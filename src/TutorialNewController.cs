@@ -63,8 +63,9 @@ public class TutorialNewController : MonoBehaviour
     {
         // Short pause so the finished step stays visible before the fade starts.
         yield return new WaitForSeconds(0.5f);
-        // Step 0 moves on to the second step; any other step ends the tutorial.
-        if (GameController.instance.stepTutorial == 0)
+        // Step 0 moves on to the second step; any other step ends the tutorial. Without a game
+        // controller the step shown tells: the first one while tutorial1 is up.
+        if (GameController.instance ? GameController.instance.stepTutorial == 0 : tutorial1 != null)
         {
             fadeBgrImage.gameObject.SetActive(true);
             fadeBgrImage.DOFade(1, fadeTime * 0.5f).onComplete = () =>

@@ -67,6 +67,12 @@ public class TutorialStepController : MonoBehaviour {
                 case TouchPhase.Ended:
                     TouchEnded();
                     break;
+
+                case TouchPhase.Canceled:
+                    // A cancelled touch returns the block as an invalid drop does.
+                    isValid = false;
+                    TouchEnded();
+                    break;
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using GoogleMobileAds.Api;
+using Player;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -45,6 +46,20 @@ namespace Tests
                 Assert.Contains("TextNumHatReceived: +2", shown);
                 play.Run("click CanvasAddMagicHat.ButtonOK");
                 Assert.Equal(hats + 3, Hats);
+
+                // A second tap at once, before the countdown ticks, is no free gift.
+                string next = PlayerPrefs.GetString(ButtonGift.keyTime);
+                float settle = Session.SettleSeconds;
+                Session.SettleSeconds = 0.1f;
+                try
+                {
+                    play.Run("wait 0.5", "click ButtonGift.ReceiveGift", "click ButtonGift.ReceiveGift");
+                }
+                finally
+                {
+                    Session.SettleSeconds = settle;
+                }
+                Assert.Equal(next, PlayerPrefs.GetString(ButtonGift.keyTime));
             }
         }
 
@@ -118,6 +133,28 @@ namespace Tests
                 Assert.Contains("[ads] banner shown", play.Run("wait 2"));
                 Assert.True(GameData.GetSharedGamedata().isAdmobEnableTemp);
                 Assert.DoesNotContain("TextTurnOffAdsTime", play.Run("show"));
+            }
+        }
+
+        [Fact]
+        public void AVideoCountAboveALoweredTargetTakesTheAdsOff()
+        {
+            using (Play play = InGame())
+            {
+                play.Run("click ToggleTurnOffAds.OnClick", "click CanvasPopupConfirmWatchAds.ButtonConfirmOnClicked",
+                    "click CanvasPopupConfirmWatchAds.ButtonConfirmOnClicked", "click CanvasPopupConfirmWatchAds.ButtonCloseOnClicked");
+                FirebaseRemoteConfig.removeAdsTempNumVideos = 1;
+                try
+                {
+                    Assert.Contains("TextProgress: 2/1", play.Run("click ToggleTurnOffAds.OnClick", "show"));
+                    Assert.Contains("[ads] banner hidden", play.Run("click CanvasPopupConfirmWatchAds.ButtonConfirmOnClicked"));
+                    Assert.False(GameData.GetSharedGamedata().isAdmobEnableTemp);
+                    Assert.Equal(0, PlayerPrefs.GetInt("current_num_videos"));
+                }
+                finally
+                {
+                    FirebaseRemoteConfig.removeAdsTempNumVideos = 3;
+                }
             }
         }
 

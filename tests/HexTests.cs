@@ -98,6 +98,7 @@ namespace Tests
         [InlineData("ButtonClassic", "qrs", 0, "1,-2", 61)]
         [InlineData("ButtonBombMode", "r", 5, "1,-2", 61)]
         [InlineData("ButtonClassic", "s", 0, "0,0", 1011)]
+        [InlineData("ButtonClassic", "qrs", 0, "0,0", 1061)]
         public void FullLinesClearAlongEachAxisAndScore(string button, string axes, int bomb, string other, int points)
         {
             // Each line through (0,0) filled but that cell; another cell (or none); a bomb on the r line.
@@ -106,6 +107,7 @@ namespace Tests
             using (Play play = Resume(button, Saved(Cells(cells), 0, "0,0")))
             {
                 string shown = play.Run("drag 1 0 0", "wait 2", "show");
+                Assert.DoesNotContain("exception", shown);
                 Assert.Contains("TextPointsScored: " + points, shown);
                 Assert.All(AllBut((q, r) => false).Where(c => c != other), c => Assert.False(Filled(int.Parse(c.Split(',')[0]), int.Parse(c.Split(',')[1])), c));
                 Assert.Equal(other != "0,0", Filled(1, -2));

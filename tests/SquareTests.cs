@@ -162,6 +162,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AVideoClosedBeforeItsRewardEndsTheGame()
+        {
+            using (Play play = Resume(0, (x, y) => (x + y) % 2 == 0, 120, Square, Square, Bar3))
+            {
+                Assert.Contains("WATCH A VIDEO", play.Run("wait 2", "show"));
+                GoogleMobileAds.Api.RewardBasedVideoAd.ClosedEarly = true;
+                string shown = play.Run("click CanvasGameOverContinue.ButtonWatchVideo", "wait 2", "show");
+                Assert.Contains("TextFinalPoints: 120", shown);
+                Assert.Equal(120, GameData.GetSharedGamedata().bestScored);
+                Assert.Null(ProgressData.GetSharedProgressData().progressClassic);
+            }
+        }
+
+        [Fact]
         public void AfterOneHatAndOneVideoContinueTheNextNoMovesEndsTheGame()
         {
             using (Play play = Resume((x, y) => true, 0, Square, Square, Bar3))

@@ -124,6 +124,8 @@ namespace GoogleMobileAds.Api
     {
         /// Host side: rewarded videos shown so far.
         public static int ShownCount;
+        /// Host side: the videos shown are closed before their end, with no reward.
+        public static bool ClosedEarly;
         static RewardBasedVideoAd instance;
         string adUnitId;
         bool loaded;
@@ -140,6 +142,7 @@ namespace GoogleMobileAds.Api
         {
             instance = null;
             ShownCount = InterstitialAd.ShownCount = 0;
+            ClosedEarly = false;
             BannerView.shown = null;
         }
 
@@ -163,7 +166,7 @@ namespace GoogleMobileAds.Api
             return loaded;
         }
 
-        /// Opens and starts at once; on the next frame grants the reward, then closes.
+        /// Opens and starts at once; on the next frame grants the reward (unless ClosedEarly), then closes.
         public void Show()
         {
             if (!loaded)
@@ -177,8 +180,8 @@ namespace GoogleMobileAds.Api
             OnAdStarted?.Invoke(this, EventArgs.Empty);
             AllInOneMainThreadDispatcher.Later(() =>
             {
-                Debug.Log("[ads] rewarded video rewarded and closed");
-                OnAdRewarded?.Invoke(this, new Reward());
+                Debug.Log(ClosedEarly ? "[ads] rewarded video closed early" : "[ads] rewarded video rewarded and closed");
+                if (!ClosedEarly) OnAdRewarded?.Invoke(this, new Reward());
                 OnAdClosed?.Invoke(this, EventArgs.Empty);
             });
         }
