@@ -121,7 +121,7 @@ public class GameController : MonoBehaviour
     private Vector3 touchWorldPos;
     private Vector3 dragObjectOriginal;
     private Vector3 localScaleOriginal;
-    private Vector3 localPosOriginal;
+    private Vector3 posInBlockListOriginal;
     private Vector3 dragToPoint;
     /// <summary>
     /// (-1,-1,-1) means no board cell has been checked yet for this drag, so the first move always
@@ -701,13 +701,13 @@ public class GameController : MonoBehaviour
             pointsScored += Mathf.RoundToInt(timeCountdown) * 10;
             GameObject[,] matrixFill = boardMono.matrixFill;
             // Every filled cell is worth ten more points, each with its own floating label.
-            for (int iI = 0; iI < matrixFill.GetLength(0); iI++)
+            for (int i = 0; i < matrixFill.GetLength(0); i++)
             {
-                for (int iJ = 0; iJ < matrixFill.GetLength(0); iJ++)
+                for (int j = 0; j < matrixFill.GetLength(0); j++)
                 {
-                    if (matrixFill[iI,iJ] != null)
+                    if (matrixFill[i,j] != null)
                     {
-                        ShowPointsScoredTimeUp(matrixFill[iI, iJ].transform.position, 10, iI);
+                        ShowPointsScoredTimeUp(matrixFill[i, j].transform.position, 10, i);
                         pointsScored += 10;
                     }
                 }
@@ -736,8 +736,7 @@ public class GameController : MonoBehaviour
             AudioManager.PlaySound(AudioManager.Instance().iceClearedAll);
         } else
         {
-			var audioManager = AudioManager.Instance();
-			AudioManager.PlaySound(audioManager.outOfMove2);
+			AudioManager.PlaySound(AudioManager.Instance().outOfMove2);
         }
     }
 
@@ -778,8 +777,7 @@ public class GameController : MonoBehaviour
 
     public void SaveBlockList()
     {
-        var progress = GameProgress1010.GetGameProgressBlockListOnly(this);
-        ProgressData.SaveGameProgress1010(progress);
+        ProgressData.SaveGameProgress1010(GameProgress1010.GetGameProgressBlockListOnly(this));
     }
 
     /// <summary>
@@ -1256,7 +1254,7 @@ public class GameController : MonoBehaviour
             DOTween.Kill(gameObjectToDrag.transform);
             DisableBlockHint();
             localScaleOriginal = gameObjectToDrag.transform.localScale;
-            localPosOriginal = blockMono.posInBlockList;
+            posInBlockListOriginal = blockMono.posInBlockList;
             dragObjectOriginal = gameObjectToDrag.transform.position;
             blockMono.SetChildDragState();
 
@@ -1409,7 +1407,7 @@ public class GameController : MonoBehaviour
                         else
                         {
                             gameObjectToDrag.transform.localScale = localScaleOriginal;
-                            gameObjectToDrag.transform.DOMove(localPosOriginal, 0.2f);
+                            gameObjectToDrag.transform.DOMove(posInBlockListOriginal, 0.2f);
                             ShowCanvasBuyMagicHat();
                         }
                     }
@@ -1444,7 +1442,7 @@ public class GameController : MonoBehaviour
                         DOTween.Kill(gameObjectToDrag.transform);
                         blockMono.SetChildNormalState();
                         gameObjectToDrag.transform.localScale = localScaleOriginal;
-                        gameObjectToDrag.transform.position = localPosOriginal;
+                        gameObjectToDrag.transform.position = posInBlockListOriginal;
                         boardMono.ClearHighlightedTiles();
                         HideAllCanClearHighlights();
                         CheckGameOver();
@@ -1517,8 +1515,7 @@ public class GameController : MonoBehaviour
 
         if (!isTutorial)
         {
-            var progress = GameProgress1010.GetGameProgress(this);
-            ProgressData.SaveGameProgress1010(progress);
+            ProgressData.SaveGameProgress1010(GameProgress1010.GetGameProgress(this));
             GPG_CloudSaveSystem.Instance.SaveToCloud();
         }
 
@@ -1806,8 +1803,7 @@ public class GameController : MonoBehaviour
 
 			if (!blockHint)
 			{
-				var am = AudioManager.Instance();
-                AudioManager.PlaySound(am.outOfMove2);
+                AudioManager.PlaySound(AudioManager.Instance().outOfMove2);
 				StartCoroutine(GameOverEffect());
 			}
 		}
@@ -1924,9 +1920,7 @@ public class GameController : MonoBehaviour
         });
         AudioManager.PlaySound(AudioManager.Instance().collapseLevel3_2[0]);
 
-        GameObject prefab = Resources.Load<GameObject>("Prefab/PopupMagicHatAdd");
-
-        panelNumHatAdd = Instantiate(prefab);
+        panelNumHatAdd = Instantiate(Resources.Load<GameObject>("Prefab/PopupMagicHatAdd"));
         panelNumHatAdd.transform.position = board.transform.position;
         numHatToAdd = numHat;
     }
@@ -1961,9 +1955,7 @@ public class GameController : MonoBehaviour
 		isRunningAddMagicHatEffect = true;
 		yield return new WaitForSeconds(delayTime);
 
-        GameObject prefab = Resources.Load<GameObject>("Prefab/PopupBoardClearedBonus");
-
-        panelBoardCleared = Instantiate(prefab);
+        panelBoardCleared = Instantiate(Resources.Load<GameObject>("Prefab/PopupBoardClearedBonus"));
         var scale = panelBoardCleared.transform.localScale;
         panelBoardCleared.transform.localScale = Vector3.zero;
 
@@ -2000,7 +1992,7 @@ public class GameController : MonoBehaviour
                 {
                     DOTween.Kill(gameObjectToDrag.transform);
                     gameObjectToDrag.transform.localScale = localScaleOriginal;
-                    gameObjectToDrag.transform.position = localPosOriginal;
+                    gameObjectToDrag.transform.position = posInBlockListOriginal;
                     draggingMode = false;
                 }
             }

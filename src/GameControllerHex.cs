@@ -74,7 +74,7 @@ public class GameControllerHex : MonoBehaviour {
     private GameObject gameObjectToDrag;
     private bool draggingMode;
     //Offset between mouse click position when drag an object
-    private Vector3 offset, dragObjectOriginal, localScaleOriginal, localPosOriginal, dragToPoint;
+    private Vector3 offset, dragObjectOriginal, localScaleOriginal, posInBlockListOriginal, dragToPoint;
     private Vector3 deltaVector = new Vector3(0, 1, 0);
     #endregion
 
@@ -615,7 +615,7 @@ public class GameControllerHex : MonoBehaviour {
             {
                 DisableBlockHint();
                 localScaleOriginal = gameObjectToDrag.transform.localScale;
-                localPosOriginal = blockMono.posInBlockList;
+                posInBlockListOriginal = blockMono.posInBlockList;
 
                 blockMono.SetChildDragState();
 
@@ -740,7 +740,7 @@ public class GameControllerHex : MonoBehaviour {
                         else
                         {
                             gameObjectToDrag.transform.localScale = localScaleOriginal;
-                            gameObjectToDrag.transform.DOMove(localPosOriginal, 0.2f);
+                            gameObjectToDrag.transform.DOMove(posInBlockListOriginal, 0.2f);
                             ShowCanvasBuyMagicHat();
                         }
                     }
@@ -756,7 +756,7 @@ public class GameControllerHex : MonoBehaviour {
                             AudioManager.PlaySound(AudioManager.Instance().returned);
                             DOTween.Kill(gameObjectToDrag.transform);
                             gameObjectToDrag.transform.localScale = localScaleOriginal;
-                            gameObjectToDrag.transform.position = localPosOriginal;
+                            gameObjectToDrag.transform.position = posInBlockListOriginal;
                         }
                         else
                         {
@@ -814,8 +814,7 @@ public class GameControllerHex : MonoBehaviour {
                             blockListMono.RemoveBlock(gameObjectToDrag);
 
                             //Save progress
-                            var savedProgress = GameProgressHex.GetGameProgress(this);
-                            SaveGameProgress(savedProgress);
+                            SaveGameProgress(GameProgressHex.GetGameProgress(this));
                         }
                     }
                 }
@@ -1019,8 +1018,7 @@ public class GameControllerHex : MonoBehaviour {
         CheckGameOVer();
 
         //Save progress
-        var savedProgress = GameProgressHex.GetGameProgress(this);
-        SaveGameProgress(savedProgress);
+        SaveGameProgress(GameProgressHex.GetGameProgress(this));
 
         GPG_CloudSaveSystem.Instance.SaveToCloud();
 
@@ -1071,9 +1069,7 @@ public class GameControllerHex : MonoBehaviour {
         // DidRunAnimationAddMagicHat.
         isRunningAddMagicHatEffect = true;
         AudioManager.PlaySound(AudioManager.Instance().collapseLevel3_2[0]);
-        GameObject popupObj = null;
-        popupObj = Resources.Load("Prefab/PopupMagicHatAdd") as GameObject;
-        panelNumHatAdd = Instantiate(popupObj);
+        panelNumHatAdd = Instantiate(Resources.Load("Prefab/PopupMagicHatAdd") as GameObject);
         panelNumHatAdd.transform.position = board.transform.position;
         numHatToAdd = numHat;
     }
@@ -1105,8 +1101,7 @@ public class GameControllerHex : MonoBehaviour {
     {
         isRunningAddMagicHatEffect = true;
         yield return new WaitForSeconds(delayTime);
-        GameObject popupObj = Resources.Load("Prefab/PopupBoardClearedBonus") as GameObject;
-        panelBoardCleared = Instantiate(popupObj);
+        panelBoardCleared = Instantiate(Resources.Load("Prefab/PopupBoardClearedBonus") as GameObject);
         var originScale = panelBoardCleared.transform.localScale;
         panelBoardCleared.transform.localScale = Vector3.zero;
         panelBoardCleared.transform.DOScale(originScale, 1f).SetEase(Ease.OutElastic);
@@ -1167,7 +1162,7 @@ public class GameControllerHex : MonoBehaviour {
             {
                 DOTween.Kill(gameObjectToDrag.transform);
                 gameObjectToDrag.transform.localScale = localScaleOriginal;
-                gameObjectToDrag.transform.position = localPosOriginal;
+                gameObjectToDrag.transform.position = posInBlockListOriginal;
                 draggingMode = false;
             }
         }
