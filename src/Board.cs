@@ -225,25 +225,25 @@ public class Board : MonoBehaviour {
 				rndX = Random.Range (0, matrixWidth);
 				rndY = Random.Range (0, matrixHeight);
 			} while (matrixFill [rndX, rndY] != null);
-			GameObject stoneTile = ObjectPooler.SharedInstance.GetPooledObject (ObjectPooler.OBJ_ID.TILE_ICE);
-			stoneTile.SetActive (true);
-			GameObject shape = stoneTile.transform.GetChild (0).gameObject;
+			GameObject iceTile = ObjectPooler.SharedInstance.GetPooledObject (ObjectPooler.OBJ_ID.TILE_ICE);
+			iceTile.SetActive (true);
+			GameObject shape = iceTile.transform.GetChild (0).gameObject;
 			int rndIndex = Random.Range (0, ThemeModeController.tileColors.Length);
-			Tile stoneComponent = stoneTile.GetComponent<Tile> ();
+			Tile iceComponent = iceTile.GetComponent<Tile> ();
 			// A pooled ice tile may come from a clear in an earlier game: reset it and show again
 			// what the ice explosion hid.
-			stoneComponent.Reset ();
-			stoneComponent.sp.sprite = tileIcePrefab.GetComponent<SpriteRenderer> ().sprite;
+			iceComponent.Reset ();
+			iceComponent.sp.sprite = tileIcePrefab.GetComponent<SpriteRenderer> ().sprite;
 			shape.SetActive (true);
-			stoneComponent.shapeIndex = rndIndex;
+			iceComponent.shapeIndex = rndIndex;
 			ThemeModeController.SetTileDesign (shape, rndIndex);
-			stoneTile.name = "Tile Ice " + rndX + " - " + rndY;
-			stoneTile.tag = "TileIce";
-			stoneTile.transform.parent = this.gameObject.transform;
-			stoneTile.transform.localPosition = matrix [rndX, rndY].transform.localPosition;
-			stoneTile.transform.localScale = new Vector3 (0, 0, 0);
-			stoneTile.transform.DOScale (Vector3.one * tileScale, 0.125f).SetDelay(delayTime + i * 0.09375f).OnStart(() => PlaySoundIceAppear (stoneTile));
-			matrixFill [rndX, rndY] = stoneTile;
+			iceTile.name = "Tile Ice " + rndX + " - " + rndY;
+			iceTile.tag = "TileIce";
+			iceTile.transform.parent = this.gameObject.transform;
+			iceTile.transform.localPosition = matrix [rndX, rndY].transform.localPosition;
+			iceTile.transform.localScale = new Vector3 (0, 0, 0);
+			iceTile.transform.DOScale (Vector3.one * tileScale, 0.125f).SetDelay(delayTime + i * 0.09375f).OnStart(() => PlaySoundIceAppear (iceTile));
+			matrixFill [rndX, rndY] = iceTile;
 		}
 	}
 
@@ -330,12 +330,12 @@ public class Board : MonoBehaviour {
     public Vector2 GetTopLeftIndexOfBlock(GameObject block) {
         Rect r = block.GetComponent<Block>().getTopLeftTileRect();
         testTile.transform.position = r.center;
-        Vector3 blockCenter = r.center;
+        Vector3 topLeftTileCenter = r.center;
         GameObject matrixTile = matrix[0, 0];
         // tileWidth is used for the vertical half-offset as well; this holds only because tiles
         // are square.
         Vector3 originalTopLeftMatrix = new Vector3(matrixTile.transform.position.x - tileWidth / 2.0f, matrixTile.transform.position.y + tileWidth / 2.0f);
-        Vector3 vectorDist = blockCenter - originalTopLeftMatrix;
+        Vector3 vectorDist = topLeftTileCenter - originalTopLeftMatrix;
         int i = Mathf.FloorToInt(vectorDist.x / tileWidth);
         int j = Mathf.FloorToInt(-vectorDist.y / tileHeight);
         return new Vector2(i, j);
@@ -355,8 +355,7 @@ public class Board : MonoBehaviour {
     public bool CheckMatrixCanFillInBoard(int[,] matrix) {
         for (int i = 0; i < matrixFill.GetLength(0); i++) {
             for (int j = 0; j < matrixFill.GetLength(1); j++) {
-                bool canFillInWithIndex = CheckMatrixCanFillInBoardWithIndex(matrix, new Vector2(i, j));
-                if (canFillInWithIndex) {
+                if (CheckMatrixCanFillInBoardWithIndex(matrix, new Vector2(i, j))) {
                     return true;
                 }
             }
@@ -840,7 +839,7 @@ public class Board : MonoBehaviour {
     IEnumerator RunParticleIceExplosion (GameObject tile, float delayTime) {
         yield return new WaitForSeconds (delayTime);
         AudioManager.PlaySound(AudioManager.Instance().iceBroken);
-        GameObject particleObj = Instantiate(particleIceExplosionPrefab) as GameObject;
+        GameObject particleObj = Instantiate(particleIceExplosionPrefab);
         particleObj.transform.SetParent (tile.transform);
 		particleObj.transform.localPosition = Vector3.zero;
 		if (VersionConfig.WOOD_FALL) {
@@ -857,7 +856,7 @@ public class Board : MonoBehaviour {
 		// the ripple delay.
 		yield return new WaitForSeconds (delayTime - .5f);
 		AudioManager.PlaySound(AudioManager.Instance().iceBroken);
-		GameObject particleObj = Instantiate(particleIceExplosionPrefab) as GameObject;
+		GameObject particleObj = Instantiate(particleIceExplosionPrefab);
 		particleObj.transform.position = tile.transform.position;
 		tile.SetActive (false);
 	}
@@ -1114,7 +1113,7 @@ public class Board : MonoBehaviour {
 		Block b = block.GetComponent<Block> ();
 		Vector2 topLeftIndex = b.topLeftIndex;
 		Color color = Color.white;
-		bool isFirst = false;
+		bool hasFirstColor = false;
 		for (int j = 0; j < b.matrix.GetLength(0); j++) {
 			for (int k = 0; k < b.matrix.GetLength(1); k++) {
 				if (b.matrix[j, k] != null) {
@@ -1129,9 +1128,9 @@ public class Board : MonoBehaviour {
 					GameObject tile = matrix[i, l];
 					SpriteRenderer tileSp = tile.GetComponent<SpriteRenderer>();
 					SpriteRenderer blockSp = b.matrix[j,k].GetComponent<SpriteRenderer>();
-					if (!isFirst) {
+					if (!hasFirstColor) {
 						color = Utilities.getLighterColor(blockSp.color);
-						isFirst = true;
+						hasFirstColor = true;
 					}
 					tileSp.color = color;
 					tileSp.sprite = blockSp.sprite;
@@ -1226,7 +1225,7 @@ public class Board : MonoBehaviour {
 			}
 			if (hasRow) {
 				if (listLineVerFlag [i] == null) {
-					GameObject lineObj = Instantiate(lineVerPrefab) as GameObject;
+					GameObject lineObj = Instantiate(lineVerPrefab);
 					if (ThemeModeController.IsDayMode ()) {
 						lineObj.GetComponent<SpriteRenderer> ().color = new Color (200.0f / 255.0f, 200.0f / 255.0f, 200.0f / 255.0f, 100.0f / 255.0f);
 					} else {
@@ -1255,7 +1254,7 @@ public class Board : MonoBehaviour {
 			}
 			if (hasCol) {
 				if (listLineHozFlag [i] == null) {
-					GameObject lineObj = Instantiate(lineHozPrefab) as GameObject;
+					GameObject lineObj = Instantiate(lineHozPrefab);
 					SpriteRenderer sr = lineObj.GetComponent<SpriteRenderer> ();
 					// In day mode the horizontal line fades up to full alpha, while the vertical
 					// lines use alpha 100/255; in night mode both use 100/255.
@@ -1329,7 +1328,7 @@ public class Board : MonoBehaviour {
 			for (int j = 0; j < copyMatrix.GetLength(1); j++) {
 				GameObject t = copyMatrix [i, j];
 				if (t != null) {
-					GameObject leaveMarkTile = Instantiate(t) as GameObject;
+					GameObject leaveMarkTile = Instantiate(t);
 					leaveMarkTile.transform.SetParent (this.transform);
 					GameObject matrixTile = matrix [(int)fillPos.x + i, (int)fillPos.y + j];
 					leaveMarkTile.transform.position = matrixTile.transform.position;

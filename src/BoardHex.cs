@@ -256,8 +256,7 @@ public class BoardHex : MonoBehaviour
         Vector3 localPos = transform.InverseTransformPoint(centerPos);
         // Rounds the block's fractional hex position to the nearest cell, so a drop is accepted
         // when its centre is closest to a valid cell.
-        Hex hexCenter = FractionalHex.HexRound(Layout.PixelToHex(hexLayout, localPos));
-        return hexCenter;
+        return FractionalHex.HexRound(Layout.PixelToHex(hexLayout, localPos));
     }
 
     // Kiểm tra block có thể đặt lên Board được không
@@ -453,9 +452,9 @@ public class BoardHex : MonoBehaviour
     // Trả về null nếu không được
     public GameObject CheckGameOver()
     {
-        Hex tmp;
-         int c;
-        return CheckGameOver(out tmp, out c);
+        Hex fillHex;
+         int nStepRotate;
+        return CheckGameOver(out fillHex, out nStepRotate);
     }
     /// <summary>
     /// Returns the last block in the list that fits anywhere. fillHex and nStepRotate describe that
@@ -608,12 +607,12 @@ public class BoardHex : MonoBehaviour
                     numLines++;
                     listQHex.Add(listXHex);
 
-                    foreach (Hex hmm in listXHex)
+                    foreach (Hex lineHex in listXHex)
                     {
                         // Tiles further along the line from the placed cell vanish later. At
                         // distance 3 the delay is (3+1) * 0.8/6 = about 0.53 s.
-                        int simulatePointDistance = Mathf.Abs(hexPos.r - hmm.r);
-                        GameObject tileDestroy = Utilities.GetHexMatrixValue(hexMatrixFill, N, hmm); // Lấy tile
+                        int simulatePointDistance = Mathf.Abs(hexPos.r - lineHex.r);
+                        GameObject tileDestroy = Utilities.GetHexMatrixValue(hexMatrixFill, N, lineHex); // Lấy tile
                         // Tiles are animated away here but stay in the fill matrix until after all
                         // three directions are checked. This lets a cell shared by crossing lines
                         // still count as filled for the second line.
@@ -651,10 +650,10 @@ public class BoardHex : MonoBehaviour
                     numLines++;
                     listRHex.Add(listYHex);
 
-                    foreach (Hex hmm in listYHex)
+                    foreach (Hex lineHex in listYHex)
                     {
-                        int simulatePointDistance = Mathf.Abs(hexPos.q - hmm.q);
-                        GameObject tileDestroy = Utilities.GetHexMatrixValue(hexMatrixFill, N, hmm); // Lấy tile
+                        int simulatePointDistance = Mathf.Abs(hexPos.q - lineHex.q);
+                        GameObject tileDestroy = Utilities.GetHexMatrixValue(hexMatrixFill, N, lineHex); // Lấy tile
                         removedPoint += (VersionConfig.WOOD_FALL) ? RemoveTile2(tileDestroy, simulatePointDistance) : RemoveTile(tileDestroy, simulatePointDistance);
                     }
 
@@ -689,10 +688,10 @@ public class BoardHex : MonoBehaviour
                     numLines++;
                     listSHex.Add(listZHex);
 
-                    foreach (Hex hmm in listZHex)
+                    foreach (Hex lineHex in listZHex)
                     {
-                        int simulatePointDistance = Mathf.Abs(hexPos.r - hmm.r);
-                        GameObject tileDestroy = Utilities.GetHexMatrixValue(hexMatrixFill, N, hmm); // Lấy tile
+                        int simulatePointDistance = Mathf.Abs(hexPos.r - lineHex.r);
+                        GameObject tileDestroy = Utilities.GetHexMatrixValue(hexMatrixFill, N, lineHex); // Lấy tile
                         removedPoint += (VersionConfig.WOOD_FALL) ? RemoveTile2(tileDestroy, simulatePointDistance) : RemoveTile(tileDestroy, simulatePointDistance);
                     }
                 }
@@ -775,8 +774,8 @@ public class BoardHex : MonoBehaviour
     {
         int point = 0;
         
-        Hashtable newHashtable2 = new Hashtable();
-        newHashtable2.Add("Tile", tile);
+        Hashtable newHashtable = new Hashtable();
+        newHashtable.Add("Tile", tile);
         // The "Destroyed" tag keeps an animating tile from counting as filled in
         // CheckIsAllCleared.
         tile.tag = "Destroyed";
@@ -801,8 +800,8 @@ public class BoardHex : MonoBehaviour
     public int RemoveTile2(GameObject tile, int delayIndex)
     {
         int point = 0;
-        Hashtable newHashtable2 = new Hashtable();
-        newHashtable2.Add("Tile", tile);
+        Hashtable newHashtable = new Hashtable();
+        newHashtable.Add("Tile", tile);
         tile.tag = "Destroyed";
 
         // Points + Destroy
@@ -899,8 +898,8 @@ public class BoardHex : MonoBehaviour
                 break;
         }
 
-        AudioClip clip = (AudioClip)listClip[Random.Range(0, listClip.Length)];
-        AudioClip clip2 = (AudioClip)listClip2[Random.Range(0, listClip2.Length)];
+        AudioClip clip = listClip[Random.Range(0, listClip.Length)];
+        AudioClip clip2 = listClip2[Random.Range(0, listClip2.Length)];
         //
         AudioManager.PlaySound(clip);
         AudioManager.PlaySound(clip2);
@@ -909,7 +908,7 @@ public class BoardHex : MonoBehaviour
     private AudioClip RandomClipWoodFallen()
     {
         int indexClip = Random.Range(0, AudioManager.Instance().woodFallen.Length);
-        return (AudioClip)AudioManager.Instance().woodFallen[indexClip];
+        return AudioManager.Instance().woodFallen[indexClip];
     }
     //
     void TileScaleToComplete(Hashtable param)
@@ -939,12 +938,12 @@ public class BoardHex : MonoBehaviour
         {
             Hex hexPos = Hex.Add(fillHex, hexOffset);
             //
-            GameObject tileHint = Utilities.GetHexMatrixValue(hexMatrix, N, hexPos);
+            GameObject tileBgr = Utilities.GetHexMatrixValue(hexMatrix, N, hexPos);
             // The hint is a copy of the background tile, drawn with order -1 on BoardFill, under
             // the placed tiles.
-            GameObject tileHintObj = Instantiate(tileHint);
+            GameObject tileHintObj = Instantiate(tileBgr);
             tileHintObj.transform.SetParent(transform);
-            tileHintObj.transform.position = tileHint.transform.position;
+            tileHintObj.transform.position = tileBgr.transform.position;
             TileHex tileHexHint = tileHintObj.GetComponent<TileHex>();
             //
             tileHexHint.sp.sprite = spriteHint;
@@ -1076,8 +1075,7 @@ public class BoardHex : MonoBehaviour
                 GameObject tileOpacity = Utilities.GetHexMatrixValue(hexMatrixFill, N, hexCheck);
                 if (tileOpacity)
                 {
-                    SpriteRenderer sr = tileOpacity.GetComponent<SpriteRenderer>();
-                    sr.color = Color.white;
+                    tileOpacity.GetComponent<SpriteRenderer>().color = Color.white;
                 }
             }
         }
