@@ -12,7 +12,7 @@ public class AnimRotateMode : MonoBehaviour
     public GameObject rotateIcon;
 
 
-    private Sequence seq1;
+    private Sequence seq;
     // Use this for initialization
     void Start()
     {
@@ -22,25 +22,25 @@ public class AnimRotateMode : MonoBehaviour
         Image image = rotateIcon.GetComponent<Image>();
         image.color = new Color(1, 1, 1, 0);
 
-        seq1 = DOTween.Sequence();
-        seq1.SetDelay(1f);
+        seq = DOTween.Sequence();
+        seq.SetDelay(1f);
 
-        seq1.Append(image.DOFade(1, 0.5f)).SetEase(Ease.Linear);
+        seq.Append(image.DOFade(1, 0.5f)).SetEase(Ease.Linear);
         // Fading to the already-reached alpha just holds the icon visible for half a second.
-        seq1.Append(image.DOFade(1, 0.5f)).SetEase(Ease.Linear); //delay
+        seq.Append(image.DOFade(1, 0.5f)).SetEase(Ease.Linear); //delay
 
-        seq1.Append(image.DOFade(0, 0.5f)).SetEase(Ease.Linear);
+        seq.Append(image.DOFade(0, 0.5f)).SetEase(Ease.Linear);
 
         // Fires at the end of every loop, so the block turns once per 1.5 s cycle.
-        seq1.OnStepComplete(() => {
+        seq.OnStepComplete(() => {
 
             block.transform.DOBlendableRotateBy(new Vector3(0, 0, -90), 0.2f);
 
         });
 
-        seq1.SetLoops(-1);
+        seq.SetLoops(-1);
         // The id lets other code control this sequence by name.
-        seq1.Play().id = "seqAnimRotate";
+        seq.Play().id = "seqAnimRotate";
 
     }
 
@@ -51,6 +51,6 @@ public class AnimRotateMode : MonoBehaviour
     }
 
     private void OnDestroy() {
-        seq1.Kill();
+        seq.Kill();
     }
 }

@@ -89,16 +89,16 @@ public class Block : MonoBehaviour {
                     // The row offset uses tileWidth, not tileHeight, so tiles are laid out as if
                     // square.
                     Vector3 pos = new Vector3(initX + Board.tileWidth / 2 + Board.tileWidth * i, initY - Board.tileHeight / 2 - Board.tileWidth * j);
-                    GameObject tilePrefab = ObjectPooler.SharedInstance.GetPooledObject(0);
-                    tilePrefab.GetComponent<Tile>().Reset();
-                    tilePrefab.SetActive(true);
-                    ThemeModeController.SetTileDesign(tilePrefab, this.shapeIndex);
-                    tilePrefab.name = "Block Tile " + i + " - " + j;
-                    tilePrefab.transform.parent = this.gameObject.transform;
-                    tilePrefab.transform.localPosition = pos;
-                    tilePrefab.transform.localScale = Vector3.one * Board.tileScale;
-                    tilePrefab.GetComponent<Tile>().shapeIndex = this.shapeIndex;
-                    this.matrix[i, j] = tilePrefab;
+                    GameObject tile = ObjectPooler.SharedInstance.GetPooledObject(ObjectPooler.OBJ_ID.TILE);
+                    tile.GetComponent<Tile>().Reset();
+                    tile.SetActive(true);
+                    ThemeModeController.SetTileDesign(tile, this.shapeIndex);
+                    tile.name = "Block Tile " + i + " - " + j;
+                    tile.transform.parent = this.gameObject.transform;
+                    tile.transform.localPosition = pos;
+                    tile.transform.localScale = Vector3.one * Board.tileScale;
+                    tile.GetComponent<Tile>().shapeIndex = this.shapeIndex;
+                    this.matrix[i, j] = tile;
                 }
             }
         }
@@ -234,10 +234,10 @@ public class Block : MonoBehaviour {
     public void SetChildDragState()
     {
         //to dragging state
-        foreach (Transform transform in this.transform)
+        foreach (Transform child in this.transform)
         {
             // Raises every child sprite so the block draws above the board while it is dragged.
-            transform.gameObject.GetComponent<SpriteRenderer>().sortingOrder = 99;
+            child.gameObject.GetComponent<SpriteRenderer>().sortingOrder = 99;
         }
     }
 

@@ -35,14 +35,14 @@ public class BlockList : MonoBehaviour {
         Utilities.OrthographicBounds();
         float blockListWidth = rectTransform.rect.size.x;
 
-        float posX = blockListWidth / (numRandomBlocks * 1.0f);
+        float slotWidth = blockListWidth / (numRandomBlocks * 1.0f);
 
         if (blockContainers != null){
             for (int i = 0; i < blockContainers.Length; i++){
                 if (blockContainers[i] != null){
                     // Slot centres sit at the middle of each third; for a width of 3, they are at
                     // -1, 0 and 1.
-                    blockContainers[i].transform.localPosition = new Vector3(posX * (i + 0.5f) - blockListWidth / 2, -0.05f, 0);
+                    blockContainers[i].transform.localPosition = new Vector3(slotWidth * (i + 0.5f) - blockListWidth / 2, -0.05f, 0);
                 }
             }
         }
@@ -107,7 +107,7 @@ public class BlockList : MonoBehaviour {
         // The scale fits a block 6.5 tiles high (5.5 in DoubleCross) into the tray height.
         this.scale = this.blockListHeight / this.maxHeight;
         float blockListWidth = this.GetComponent<RectTransform>().rect.size.x;
-        float posX = blockListWidth / (numRandomBlocks * 1.0f);
+        float slotWidth = blockListWidth / (numRandomBlocks * 1.0f);
         Board boardScript = GameController.instance.board.GetComponent<Board>();
         int numberRandom = numRandomBlocks - listBlocks.Count;
         int specialBlock = UnityEngine.Random.Range(0, numRandomBlocks);
@@ -176,7 +176,7 @@ public class BlockList : MonoBehaviour {
         {
             Block blockSript = block.GetComponent<Block>();
             Vector3 pos = new Vector3();
-            pos.x = posX * (blockIndex + 0.5f) - blockListWidth / 2;
+            pos.x = slotWidth * (blockIndex + 0.5f) - blockListWidth / 2;
             pos.y = 0;
 
             if (GameController.gameMode == GameController.GameMode.CanRotate)
@@ -270,9 +270,9 @@ public class BlockList : MonoBehaviour {
 
     public void ReplaceBlockWithSmallBlock(GameObject block)
     {
-        Vector3 blockPosLocal = block.transform.position;
+        Vector3 blockPos = block.transform.position;
         int index = listBlocks.IndexOf(block);
-        GameObject newBlock = Instantiate(blockPrefab, blockPosLocal, this.gameObject.transform.rotation) as GameObject;
+        GameObject newBlock = Instantiate(blockPrefab, blockPos, this.gameObject.transform.rotation);
         Block newBlockScript = newBlock.GetComponent<Block>();
         
         newBlockScript.RandomBlock(true, null, 0);

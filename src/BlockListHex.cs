@@ -124,7 +124,7 @@ public class BlockListHex : MonoBehaviour
 
                 newBlockPos.y = 0;
 
-                GameObject newBlock = Instantiate(blockPrefab) as GameObject;
+                GameObject newBlock = Instantiate(blockPrefab);
 
                 BlockHex bl = newBlock.GetComponent<BlockHex>();
 
@@ -153,7 +153,7 @@ public class BlockListHex : MonoBehaviour
 
                 newBlockPos.y = 0;
 
-                GameObject newBlock = Instantiate(blockPrefab) as GameObject;
+                GameObject newBlock = Instantiate(blockPrefab);
 
                 newBlock.GetComponent<BlockHex>().RandomBlock(false,null);
 
@@ -234,7 +234,7 @@ public class BlockListHex : MonoBehaviour
         {
             AudioManager.PlaySound(AudioManager.Instance().buttonClicked);
             GameControllerHex.instance.DisableBlockHint();
-            bl.RotateBy90();
+            bl.RotateBy60();
         }
     }
 
@@ -273,7 +273,7 @@ public class BlockListHex : MonoBehaviour
         var blockIndex = listBlocks.IndexOf(block);
 
 
-        GameObject newBlock = Instantiate(blockPrefab) as GameObject;
+        GameObject newBlock = Instantiate(blockPrefab);
 
         newBlock.GetComponent<BlockHex>().RandomBlock(true,null);
 
@@ -291,15 +291,15 @@ public class BlockListHex : MonoBehaviour
 
         Destroy(block);
 
-        BlockHex newBl = newBlock.GetComponent<BlockHex>();
-        newBl.posInBlockList = posMove;
-        newBl.rotateButton = oldBlock.rotateButton;
+        BlockHex newBlockScript = newBlock.GetComponent<BlockHex>();
+        newBlockScript.posInBlockList = posMove;
+        newBlockScript.rotateButton = oldBlock.rotateButton;
         if(!VersionConfig.NEW_ROTATE && oldBlock.rotateButtonAction != null)
         {
             oldBlock.rotateButton.onClick.RemoveListener(oldBlock.rotateButtonAction);
             UnityEngine.Events.UnityAction ua = () => { RotateBlock(newBlock); };
-            newBl.rotateButtonAction = ua;
-            newBl.rotateButton.onClick.AddListener(ua);
+            newBlockScript.rotateButtonAction = ua;
+            newBlockScript.rotateButton.onClick.AddListener(ua);
             oldBlock.rotateButtonAction = null;
         }
 
@@ -376,13 +376,13 @@ public class BlockListHex : MonoBehaviour
         //remove listener
         for (int i = 0; i < listBlocks.Count; i++)
         {
-            GameObject blo = (GameObject)listBlocks[i];
-            BlockHex bl = blo.GetComponent<BlockHex>();
+            GameObject block = (GameObject)listBlocks[i];
+            BlockHex bl = block.GetComponent<BlockHex>();
             if(bl.rotateButton != null && bl.rotateButtonAction != null)
              {
                 bl.rotateButton.onClick.RemoveListener(bl.rotateButtonAction);
              }
-            Destroy(blo);
+            Destroy(block);
         }
         listBlocks.Clear();
         RandomBlocks(null);

@@ -80,12 +80,12 @@ public class BlockHex : MonoBehaviour
         Vector3 size = new Vector3(scale, scale);
         hexLayout = new Layout(Layout.pointy, size, new Vector3(0f, 0f, 0));
 
-        float tileWidth = BoardHex.tileHeight;
-        float tileHeight = tileWidth * Mathf.Sqrt(3) / 2;
+        float tileHeight = BoardHex.tileHeight;
+        float tileWidth = tileHeight * Mathf.Sqrt(3) / 2;
 
-        // With N=1 the nominal block is 3 tile heights tall and 3 row heights wide.
-        this.blockHeight = (2 * N + 1) * tileWidth;
-        this.blockWidth = (2 * N + 1) * tileHeight;
+        // With N=1 the nominal block is 3 tile heights tall and 3 tile widths wide.
+        this.blockHeight = (2 * N + 1) * tileHeight;
+        this.blockWidth = (2 * N + 1) * tileWidth;
 
         // Start at the opposite extremes so the first tile always sets all four bounds.
         float maxX = float.MinValue;
@@ -98,7 +98,7 @@ public class BlockHex : MonoBehaviour
         foreach (Hex h in blockInfo.points)
         {
             Vector3 posPoint = Layout.HexToPixel(hexLayout, h);
-            GameObject tile = Instantiate(tilePrefab, posPoint, gameObject.transform.rotation) as GameObject;
+            GameObject tile = Instantiate(tilePrefab, posPoint, gameObject.transform.rotation);
             tile.name="Block Tile "+ h.q+"\t"+h.r+"\t"+h.s;
             ThemeModeController.SetTileDesign(tile, blockInfo.shapeIndex);
             tile.GetComponent<TileHex>().shapeIndex = this.blockInfo.shapeIndex;
@@ -109,8 +109,8 @@ public class BlockHex : MonoBehaviour
 
             // Each tile's box extends half a tile each way from its centre, so the bounds cover
             // whole tiles, not just their centres.
-            Vector3 topLeft = new Vector3(posPoint.x - tileHeight / 2, posPoint.y - tileWidth / 2);
-            Vector3 bottomRight = new Vector3(posPoint.x + tileHeight / 2, posPoint.y + tileWidth / 2);
+            Vector3 topLeft = new Vector3(posPoint.x - tileWidth / 2, posPoint.y - tileHeight / 2);
+            Vector3 bottomRight = new Vector3(posPoint.x + tileWidth / 2, posPoint.y + tileHeight / 2);
             if (topLeft.x < minX)
             {
                 minX = topLeft.x;
@@ -146,18 +146,18 @@ public class BlockHex : MonoBehaviour
 
         // An invisible tile at the shape's centre, kept so getCenter follows the piece through
         // rotation and scaling.
-        GameObject tile2 = Instantiate(tilePrefab, Vector3.zero, gameObject.transform.rotation) as GameObject;
-        tile2.GetComponent<SpriteRenderer>().sortingOrder = 99;
-        ThemeModeController.SetTileDesign(tile2, 0);
-        tile2.transform.parent = gameObject.transform;
-        tile2.transform.position -= new Vector3(xDiv2, yDiv2);
-        tile2.GetComponent<SpriteRenderer>().color = Color.clear;
-        tile2.transform.localScale = Vector3.one * BoardHex.tileScale;
-        tileCenter = tile2;
+        GameObject centerTile = Instantiate(tilePrefab, Vector3.zero, gameObject.transform.rotation);
+        centerTile.GetComponent<SpriteRenderer>().sortingOrder = 99;
+        ThemeModeController.SetTileDesign(centerTile, 0);
+        centerTile.transform.parent = gameObject.transform;
+        centerTile.transform.position -= new Vector3(xDiv2, yDiv2);
+        centerTile.GetComponent<SpriteRenderer>().color = Color.clear;
+        centerTile.transform.localScale = Vector3.one * BoardHex.tileScale;
+        tileCenter = centerTile;
         float pointLine = 1;
         // Hex rows overlap by a quarter, so three rows span 3*0.75+0.25 = 2.5 tile heights.
-        float itemLength = (2 * pointLine + 1) * tileWidth * 0.75f + tileWidth*0.25f;
-        float itemWidth = (2 * pointLine + 1) * tileHeight;
+        float itemLength = (2 * pointLine + 1) * tileHeight * 0.75f + tileHeight*0.25f;
+        float itemWidth = (2 * pointLine + 1) * tileWidth;
         // The collider is never smaller than a 3-cell item, so one-tile pieces stay easy to grab.
         GetComponent<BoxCollider>().size = new Vector3(Mathf.Max(realBlockWidth, itemWidth), Mathf.Max(realBlockHeight, itemLength), 0);
 
@@ -166,10 +166,9 @@ public class BlockHex : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the name, each call turns the piece 60 degrees; the returned angle cycles 60, 120
-    /// ... 300, 0.
+    /// Each call turns the piece 60 degrees; the returned angle cycles 60, 120 ... 300, 0.
     /// </summary>
-    public int RotateBy90()
+    public int RotateBy60()
     {
         rotateDegree += 60;
         if (rotateDegree == 360)

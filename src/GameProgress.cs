@@ -47,8 +47,7 @@ public class GameProgress1010
 
         ret.matrix = tileDataArr;
 
-        BlockList blockList = gameController.blockListMono;
-        ret.SaveBlockList(blockList);
+        ret.SaveBlockList(gameController.blockListMono);
 
         return ret;
     }
@@ -67,8 +66,7 @@ public class GameProgress1010
             return GetGameProgress(gameController);
         }
 
-        BlockList blockList = gameController.blockListMono;
-        ret.SaveBlockList(blockList);
+        ret.SaveBlockList(gameController.blockListMono);
 
         return ret;
     }
@@ -134,8 +132,7 @@ public class GameProgressHex
 
         ret.matrix = tileDataArr;
 
-        BlockListHex blockList = gameController.blockList.GetComponent<BlockListHex>();
-        ret.SaveBlockList(blockList);
+        ret.SaveBlockList(gameController.blockList.GetComponent<BlockListHex>());
 
         return ret;
     }
@@ -148,8 +145,7 @@ public class GameProgressHex
             return GetGameProgress(gameController);
         }
 
-        BlockListHex blockList = gameController.blockList.GetComponent<BlockListHex>();
-        ret.SaveBlockList(blockList);
+        ret.SaveBlockList(gameController.blockList.GetComponent<BlockListHex>());
 
         return ret;
     }

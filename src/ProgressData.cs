@@ -181,8 +181,7 @@ public static class SaveLoadProgress
 
             try
             {
-                ProgressDataOld progressData = (ProgressDataOld)formatter.Deserialize(stream);
-                return progressData;
+                return (ProgressDataOld)formatter.Deserialize(stream);
             }
             catch
             {

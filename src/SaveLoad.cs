@@ -18,8 +18,7 @@ public static class SaveLoad
 	}
 
 	public static void SaveGame(){
-		GameData saveData = GameData.GetSharedGamedata();
-		saveData.Save();	
+		GameData.GetSharedGamedata().Save();
 	}
 
 	/// <summary>

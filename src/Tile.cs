@@ -76,8 +76,8 @@ public class Tile : MonoBehaviour
 
 	public void AddSmileFace() {
 		if (this.smileFace == null) {
-			GameObject obj2 = Instantiate(smileFacePrefab);
-			this.smileFace = obj2.GetComponent<SmileFace>();
+			GameObject smileFaceObject = Instantiate(smileFacePrefab);
+			this.smileFace = smileFaceObject.GetComponent<SmileFace>();
 			SpriteRenderer smileFaceSR = smileFace.GetComponent<SpriteRenderer>();
 			smileFaceSR.sortingLayerName = this.sp.sortingLayerName;
 			smileFaceSR.sortingOrder = this.sp.sortingOrder + 1;
@@ -214,8 +214,7 @@ public class Tile : MonoBehaviour
 	}
 
 	public void RunHintEffect() {
-		Color hexColor = new Color(1f, 1f, 1f, 0.7f);
-		this.sp.color = hexColor;
+		this.sp.color = new Color(1f, 1f, 1f, 0.7f);
 		// Loops forever between 0.7 and 0.3 alpha, until OnDestroy kills it.
 		this.sp.DOFade(0.3f, 1).SetLoops(-1, LoopType.Yoyo);
 	}

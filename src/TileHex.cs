@@ -50,7 +50,7 @@ public class TileHex : MonoBehaviour
         // The tile's own sprite is hidden so only the bomb prefab shows.
         GetComponent<SpriteRenderer>().enabled = false;
 
-        bombObject = (GameObject)Instantiate(GameControllerHex.instance.bombPrefab);
+        bombObject = Instantiate(GameControllerHex.instance.bombPrefab);
         bombObject.transform.parent = transform;
         bombObject.transform.localScale = Vector3.one;
         bombObject.transform.localPosition = new Vector3(0, 0);
@@ -117,8 +117,7 @@ public class TileHex : MonoBehaviour
 
     public void RunHintEffect()
     {
-        Color runingColor = new Color(1f, 1f, 1f, 0.7f);
-        sp.color = runingColor;
+        sp.color = new Color(1f, 1f, 1f, 0.7f);
         // Loops forever between 0.7 and 0.3 alpha, until OnDestroy kills it.
         sp.DOFade(0.3f, 1f).SetLoops(-1, LoopType.Yoyo);
 
