@@ -21,7 +21,7 @@ public class ButtonGift : MonoBehaviour
 	public Sprite spriteButtonGiftNormal;
 	public Sprite spriteButtonGiftNormalHover;
 	public Sprite spriteButtonGiftDisable;
-	private DateTime timeToPlayDailyAgain;
+	private DateTime nextGiftTime;
 
 	Selectable.Transition startTransition;
 	// Use this for initialization
@@ -31,14 +31,13 @@ public class ButtonGift : MonoBehaviour
 		// now, so the gift is available at once.
 		if (PlayerPrefs.HasKey(keyTime))
 		{
-			long temp = Convert.ToInt64(PlayerPrefs.GetString(keyTime));
-			timeToPlayDailyAgain = DateTime.FromBinary(temp);
+			nextGiftTime = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString(keyTime)));
 			InvokeRepeating("UpdateDailyModeCountDown", 0f, 1f);
 		}
 		else
 		{
-			timeToPlayDailyAgain = DateTime.Now;
-			PlayerPrefs.SetString(keyTime, timeToPlayDailyAgain.ToBinary().ToString());
+			nextGiftTime = DateTime.Now;
+			PlayerPrefs.SetString(keyTime, nextGiftTime.ToBinary().ToString());
 			InvokeRepeating("UpdateDailyModeCountDown", 0f, 1f);
 		}
 		startTransition = button.transition;
@@ -65,10 +64,10 @@ public class ButtonGift : MonoBehaviour
 	    }
 	    else
 	    {
-		    timeToPlayDailyAgain = DateTime.Now;
+		    nextGiftTime = DateTime.Now;
 		    // With freeGiftTime 4 and a claim at 10:00, the next gift is at 14:00.
-		    timeToPlayDailyAgain = timeToPlayDailyAgain.AddHours(FirebaseRemoteConfig.freeGiftTime);
-		    PlayerPrefs.SetString(keyTime, timeToPlayDailyAgain.ToBinary().ToString());
+		    nextGiftTime = nextGiftTime.AddHours(FirebaseRemoteConfig.freeGiftTime);
+		    PlayerPrefs.SetString(keyTime, nextGiftTime.ToBinary().ToString());
 		    // The ticker was cancelled when the gift became available, so it is restarted here.
 		    InvokeRepeating("UpdateDailyModeCountDown", 0f, 1f);
 		    GlobalServices.shareInstance.AddRewardedMagicHats(FirebaseRemoteConfig.freeGiftValue);
@@ -80,7 +79,7 @@ public class ButtonGift : MonoBehaviour
 	private void UpdateDailyModeCountDown()
 	{
 		DateTime now = DateTime.Now;
-		TimeSpan timeSpan = timeToPlayDailyAgain - now;
+		TimeSpan timeSpan = nextGiftTime - now;
 		// A time in the past, or further ahead than a full period (for example after the device
 		// clock moved back), counts as available.
 		if ((timeSpan.TotalHours >= FirebaseRemoteConfig.freeGiftTime) || (timeSpan.TotalHours < 0))

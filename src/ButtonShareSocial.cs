@@ -121,12 +121,12 @@ public class ButtonShareSocial : ButtonFunction {
     		} else {
     			// keyTime holds the next allowed date as DateTime.ToBinary text, not the last
     			// share time.
-    			DateTime oldDate = 	DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString(keyTime)));
+    			DateTime nextRewardDate = 	DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString(keyTime)));
     			DateTime newDate = DateTime.Now;
     			// ts is the time left until the stored date; negative means the date has passed. A
     			// gap longer than the whole wait, e.g. over 72 hours with a 3-day wait, means the
     			// clock was moved back, and that also allows the reward.
-    			TimeSpan ts = oldDate - newDate;
+    			TimeSpan ts = nextRewardDate - newDate;
 				if ((ts.TotalHours > FirebaseRemoteConfig.shareSocialRewardWaitTime * 24) ||
 				 	ts.TotalHours < 0) {
 						return true;

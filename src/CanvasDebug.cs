@@ -13,18 +13,18 @@ public class CanvasDebug : MonoBehaviour {
     /// Lookup is tried once; if CanvasDebug is absent then, later calls return null without
     /// searching again.
     /// </summary>
-    private static bool didFind = false;
+    private static bool didSearch = false;
 
     public static CanvasDebug GetSharedInstance()
     {
-        if (sharedInstance == null && !didFind)
+        if (sharedInstance == null && !didSearch)
         {
             GameObject canvasGO = GameObject.Find("CanvasDebug");
             if(canvasGO != null)
             {
                 sharedInstance = canvasGO.GetComponent<CanvasDebug>();
             }
-            didFind = true;
+            didSearch = true;
         }
         return sharedInstance;
     }

@@ -39,9 +39,9 @@ public class CanvasGameOverDailyModeIntro : CanvasGame
 
         // Stores next local midnight, as DateTime binary, as the time the daily challenge unlocks
         // again.
-        DateTime t = System.DateTime.Now.AddDays(1);
-        DateTime t2 = new DateTime(t.Year, t.Month, t.Day);
+        DateTime tomorrow = System.DateTime.Now.AddDays(1);
+        DateTime nextMidnight = new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day);
 
-        PlayerPrefs.SetString(DailyModeButton.keyTime, t2.ToBinary() + "");
+        PlayerPrefs.SetString(DailyModeButton.keyTime, nextMidnight.ToBinary() + "");
     }
 }

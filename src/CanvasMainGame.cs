@@ -34,11 +34,11 @@ public class CanvasMainGame: CanvasGame
     public Image medalHighest;
 
     /// <summary>
-    /// Set per tier: currentLevel is the tier's width and currentLevel1 its upper threshold. Both
-    /// are scaled by 1.25 while the next medal is shown and unscaled otherwise.
+    /// Set per tier: currentLevel is the tier's width and currentLevelThreshold its upper
+    /// threshold. Both are scaled by 1.25 while the next medal is shown and unscaled otherwise.
     /// </summary>
     public float currentLevel;
-    public float currentLevel1;
+    public float currentLevelThreshold;
 
     public List<Sprite> listMedalEnable;
     public List<Sprite> listMedalDisable;
@@ -85,7 +85,7 @@ public class CanvasMainGame: CanvasGame
             // Dividing out the 1.25 compares against the plain upper threshold. Once the score
             // passes it, the bar snaps to 75 and the points above the new tier's floor are kept as
             // surplus.
-            if (GameController.instance.pointsScored > currentLevel1 / 1.25f)
+            if (GameController.instance.pointsScored > currentLevelThreshold / 1.25f)
             {
                 surplus = GetScore(GameController.instance.pointsScored);
                 progressBar.SetFillerSizeAsPercentage(75f);
@@ -101,7 +101,7 @@ public class CanvasMainGame: CanvasGame
         }
         else
         {
-            if (GameController.instance.pointsScored > currentLevel1)
+            if (GameController.instance.pointsScored > currentLevelThreshold)
             {
                 surplus = GetScore(GameController.instance.pointsScored);
                 progressBar.SetFillerSizeAsPercentage(100);
@@ -196,7 +196,7 @@ public class CanvasMainGame: CanvasGame
 
         // Must follow the next-medal visibility change, because the 1.25 divisor depends on it.
         currentLevel = GetCurrentLevel(GameController.instance.pointsScored) / ((medalNext.gameObject.activeSelf) ? 1f : 1.25f);
-        currentLevel1 = GetCurrentLevel1(GameController.instance.pointsScored) / ((medalNext.gameObject.activeSelf) ? 1f : 1.25f);
+        currentLevelThreshold = GetCurrentLevelThreshold(GameController.instance.pointsScored) / ((medalNext.gameObject.activeSelf) ? 1f : 1.25f);
 
         // Past the last threshold the bar stays full and the highest medal shrinks away, since no
         // tier follows.
@@ -211,14 +211,14 @@ public class CanvasMainGame: CanvasGame
             progressBar.IncrementValue(surplus * 100 / currentLevel);
             // Both divisors undo the earlier scaling, so this compares the best score with the
             // current tier's plain upper threshold.
-            if (GameController.instance.GetBestScore() > currentLevel1 / ((medalNext.gameObject.activeSelf) ? 1.25f : 1f))
+            if (GameController.instance.GetBestScore() > currentLevelThreshold / ((medalNext.gameObject.activeSelf) ? 1.25f : 1f))
             {
                 float percent = 0;
                 if (medalNext.gameObject.activeSelf)
                 {
                     // This is the fraction of the best score's tier threshold. With best 300 and
                     // threshold 400 it is 0.75, drawing the high-score bar at 75 + 18.75 = 93.75.
-                    percent = ((float)GameController.instance.GetBestScore() / (float)(GetCurrentLevel1(GameController.instance.GetBestScore()) / 1.25f));
+                    percent = ((float)GameController.instance.GetBestScore() / (GetCurrentLevelThreshold(GameController.instance.GetBestScore()) / 1.25f));
                 }
                 else
                 {
@@ -282,7 +282,7 @@ public class CanvasMainGame: CanvasGame
         if (GameController.instance.GetBestScore() <= int.Parse(lists[0][1]) || GameController.instance.GetBestScore() == GameController.instance.pointsScored)
         {
             currentLevel = GetCurrentLevel(score)/1.25f;
-            currentLevel1 = GetCurrentLevel1(score)/1.25f;
+            currentLevelThreshold = GetCurrentLevelThreshold(score)/1.25f;
             medalNext.gameObject.SetActive(false);
             progressBar.SetFillerSizeAsPercentageHighScore(GetScore(GameController.instance.GetBestScore()) * 100 / currentLevel);
         }
@@ -291,14 +291,14 @@ public class CanvasMainGame: CanvasGame
 			if (GetNextMedal() == GetHighestMedal()) 
 			{
                 currentLevel = GetCurrentLevel(score) / 1.25f;
-                currentLevel1 = GetCurrentLevel1(score) / 1.25f;
+                currentLevelThreshold = GetCurrentLevelThreshold(score) / 1.25f;
                 medalNext.gameObject.SetActive(false);
                 progressBar.SetFillerSizeAsPercentageHighScore(GetScore(GameController.instance.GetBestScore()) * 100 / currentLevel);
             }
 			else
 			{
                 currentLevel = GetCurrentLevel(score);
-                currentLevel1 = GetCurrentLevel1(score);
+                currentLevelThreshold = GetCurrentLevelThreshold(score);
                 medalNext.gameObject.SetActive(true);
                 medalNext.sprite = listMedalEnable[GetNextMedal()];
                 medalNext.color = new Color(0.75f, 0.75f, 0.75f);
@@ -312,12 +312,12 @@ public class CanvasMainGame: CanvasGame
             // high-score bar is drawn at 75 * 0.6 = 45.
             if (GameController.instance.GetBestScore() <= currentLevel/1.25f)
             {
-                float percent = ((float)GameController.instance.GetBestScore() / (float)(currentLevel/1.25f));
+                float percent = ((float)GameController.instance.GetBestScore() / (currentLevel/1.25f));
                 progressBar.SetFillerSizeAsPercentageHighScore(75 * percent);
             }
             else
             {
-                float percent = ((float)GameController.instance.GetBestScore() / (float)(GetCurrentLevel1(GameController.instance.GetBestScore())/1.25f));
+                float percent = ((float)GameController.instance.GetBestScore() / (GetCurrentLevelThreshold(GameController.instance.GetBestScore())/1.25f));
                 progressBar.SetFillerSizeAsPercentageHighScore(75 + 25 * percent);
             }
         }
@@ -441,7 +441,7 @@ public class CanvasMainGame: CanvasGame
 	/// Upper threshold of the current tier times 1.25, so 180 with thresholds 100 and 250 gives
 	/// 312.5.
 	/// </summary>
-	public float GetCurrentLevel1(int score)
+	public float GetCurrentLevelThreshold(int score)
 	{
         List<List<string>> lists = GetRankingsInfo();
         int scores = score;

@@ -190,14 +190,14 @@ public class CanvasMainMenu : CanvasGame
 
     public void ButtonMoreSettings()
     {
-        Canvas temp = canvasMoreSettings;
-        if (temp == null)
+        Canvas popupCanvas = canvasMoreSettings;
+        if (popupCanvas == null)
         {
-            GameObject btnPrefab = Resources.Load("Prefab/CanvasMoreSettingsPopup") as GameObject;
-            temp = btnPrefab.GetComponent<Canvas>();
+            GameObject popupPrefab = Resources.Load("Prefab/CanvasMoreSettingsPopup") as GameObject;
+            popupCanvas = popupPrefab.GetComponent<Canvas>();
         }
 
-        GameObject.Instantiate(temp);
+        GameObject.Instantiate(popupCanvas);
 
         FirebaseTracker.LogEventOldFirebase(VersionConfig.PREFIX + "home_click_more_settings"); FirebaseTracker.LogPressButton("home_more_settings");
     }

@@ -69,8 +69,8 @@ public class CanvasPopupConfirmWatchAds : CanvasPopupConfirm {
 		return PlayerPrefs.GetInt(KEY_CURRENT_NUM_VIDESOS) + "/" + FirebaseRemoteConfig.removeAdsTempNumVideos;
 	}
 
-	public void UpdateFinishOneRewardVideos(int numVideos) {
-		textProgress.text = numVideos + "/" + FirebaseRemoteConfig.removeAdsTempNumVideos;
+	public void UpdateFinishOneRewardVideos(int watchedVideos) {
+		textProgress.text = watchedVideos + "/" + FirebaseRemoteConfig.removeAdsTempNumVideos;
 
 	}
 

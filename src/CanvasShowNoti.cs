@@ -102,7 +102,6 @@ public class CanvasShowNoti : CanvasGame
         base.DidHidePanelMain();
         // The ranking panel is created only after this panel finishes hiding.
         CanvasYourRanking scripts = Instantiate(prefabPanelYourRanking).GetComponent<CanvasYourRanking>();
-        int currentMedal = GetCurrentMedal();
-        scripts.SetImage(currentMedal);
+        scripts.SetImage(GetCurrentMedal());
     }
 }

@@ -32,8 +32,7 @@ public class DailyModeButton : MonoBehaviour
         {
             if (PlayerPrefs.HasKey(keyTime))
             {
-                long temp = Convert.ToInt64(PlayerPrefs.GetString(keyTime));
-                timeToPlayDailyAgain = DateTime.FromBinary(temp);
+                timeToPlayDailyAgain = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString(keyTime)));
             }
             else
             {
@@ -98,7 +97,7 @@ public class DailyModeButton : MonoBehaviour
     public static void ShowMessageDailyModeStatus(string prefabName)
     {
         GameObject prefab = Resources.Load(prefabName) as GameObject;
-        GameObject messageObject = (GameObject)Instantiate(prefab);
+        GameObject messageObject = Instantiate(prefab);
         Bounds cameraBounds = Utilities.OrthographicBounds();
         RectTransform r = messageObject.GetComponent<RectTransform>();
         // The start sits just above the camera view: half the camera height plus half the message

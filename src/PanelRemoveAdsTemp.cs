@@ -22,9 +22,9 @@ public class PanelRemoveAdsTemp : MonoBehaviour {
 
 		// Integer division runs before the float conversion. Below 60 this is 0 and falls back to
 		// minutes; 90 shows "1 hours".
-		float textV = FirebaseRemoteConfig.removeAdsTempTime / 60;
-		if (textV > 0) {
-			textTime.text = textV + " hours";
+		float hours = FirebaseRemoteConfig.removeAdsTempTime / 60;
+		if (hours > 0) {
+			textTime.text = hours + " hours";
 		} else {
 			textTime.text = FirebaseRemoteConfig.removeAdsTempTime + " mins";
 		}

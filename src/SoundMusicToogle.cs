@@ -81,9 +81,7 @@ public class SoundMusicToogle : MonoBehaviour
         // next valid time
         DateTime nowAddDay = System.DateTime.Now.AddDays(1);//now day + 1
         DateTime nextDay = new DateTime(nowAddDay.Year, nowAddDay.Month, nowAddDay.Day);
-        long temp = nextDay.ToBinary();
-        string strTempTime = temp.ToString();
-        PlayerPrefs.SetString(keyTime, strTempTime);
+        PlayerPrefs.SetString(keyTime, nextDay.ToBinary().ToString());
     }
 
     private void UpdateWithNewGameData()
@@ -217,21 +215,21 @@ public class SoundMusicToogle : MonoBehaviour
     {
         GameData data = GameData.GetSharedGamedata();
 
-        Image imgPlayButon = imgButtonToogleSound;
-        if (imgPlayButon == null)
+        Image imgButton = imgButtonToogleSound;
+        if (imgButton == null)
         {
             return;
         }
 
-        Button btn = imgPlayButon.gameObject.GetComponent<Button>();
+        Button btn = imgButton.gameObject.GetComponent<Button>();
 
         if (data.isSoundOff)
         {
-            imgPlayButon.sprite = spriteSoundOff;
+            imgButton.sprite = spriteSoundOff;
         }
         else
         {
-            imgPlayButon.sprite = spriteSoundOn;
+            imgButton.sprite = spriteSoundOn;
         }
 
         if (btn.transition == Selectable.Transition.SpriteSwap)
@@ -253,21 +251,21 @@ public class SoundMusicToogle : MonoBehaviour
     {
         GameData data = GameData.GetSharedGamedata();
 
-        Image imgPlayButon = imgButtonToogleMusic;
-        if (imgPlayButon == null)
+        Image imgButton = imgButtonToogleMusic;
+        if (imgButton == null)
         {
             return;
         }
 
-        Button btn = imgPlayButon.gameObject.GetComponent<Button>();
+        Button btn = imgButton.gameObject.GetComponent<Button>();
 
         if (data.isMusicOff)
         {
-            imgPlayButon.sprite = spriteMusicOff;
+            imgButton.sprite = spriteMusicOff;
         }
         else
         {
-            imgPlayButon.sprite = spriteMusicOn;
+            imgButton.sprite = spriteMusicOn;
         }
 
         if (btn.transition == Selectable.Transition.SpriteSwap)
@@ -287,14 +285,14 @@ public class SoundMusicToogle : MonoBehaviour
 
     public void UpdateDayNightButton()
     {
-        Image imgPlayButon = imgButtonToogleDayNight;
-        if (imgPlayButon)
+        Image imgButton = imgButtonToogleDayNight;
+        if (imgButton)
         {
-            Button btn = imgPlayButon.gameObject.GetComponent<Button>();
+            Button btn = imgButton.gameObject.GetComponent<Button>();
 
             if (ThemeModeController.IsDayMode())
             {
-                imgPlayButon.sprite = spriteDay;
+                imgButton.sprite = spriteDay;
                 if (btn.transition == Selectable.Transition.SpriteSwap)
                 {
                     SpriteState newSpriteState = btn.spriteState;
@@ -304,7 +302,7 @@ public class SoundMusicToogle : MonoBehaviour
             }
             else
             {
-                imgPlayButon.sprite = spriteNight;
+                imgButton.sprite = spriteNight;
                 if (btn.transition == Selectable.Transition.SpriteSwap)
                 {
                     SpriteState newSpriteState = btn.spriteState;
